@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 using TorvoTro.OFE.Graphics;
 using TorvoTro.OFE.Graphics.OFE2D;
-using TorvoTro.OFE.Graphics.OFE2D.Font;
-using TorvoTro.OFE.Input.Keys;
+using static TorvoTro.OFE.Graphics.OFE2D.Font;
 
 namespace TorvoTro.OFE.GUI
 {

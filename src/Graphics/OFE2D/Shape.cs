@@ -1,0 +1,46 @@
+namespace TorvoTro.OFE.Graphics.OFE2D {
+	/// <summary>
+	/// A plain shape on a stage, filled with a colour and optionally outlined.
+	/// </summary>
+	public class Shape : Graphic {
+		public Color Fill;
+		/// <summary>The colour of the outline, or null for none.</summary>
+		public Color? Outline;
+		public float OutlineWidth;
+
+		/// <summary>A box from left, top to right, bottom, turned by rotation degrees about its top left.</summary>
+		public static Shape Box(Stage stage, float rotation, Color fill, Color? outline, float outlineWidth, float z, float left, float top, float right, float bottom) {
+			Shape box = new Shape();
+			box.Rotation = rotation;
+			box.Fill = fill;
+			box.Outline = outline;
+			box.OutlineWidth = outlineWidth;
+			box.Z = z;
+			box.Position = new Coord(left, top);
+			box.Width = right - left;
+			box.Height = bottom - top;
+			box.SetStage(stage);
+			return box;
+		}
+
+		public override void Draw() {
+			this.drawQuad(null, this.Fill);
+			if (this.Outline.HasValue && this.OutlineWidth > 0) {
+				// The outline is the four edges drawn inside the box.
+				float width = this.Width, height = this.Height;
+				Coord origin = this.Origin;
+				float w = this.OutlineWidth;
+				float[,] edges = { { 0, 0, width, w }, { 0, height - w, width, w }, { 0, 0, w, height }, { width - w, 0, w, height } };
+				for (int i = 0; i < 4; i++) {
+					this.Origin = new Coord(origin.X - edges[i, 0], origin.Y - edges[i, 1]);
+					this.Width = edges[i, 2];
+					this.Height = edges[i, 3];
+					this.drawQuad(null, this.Outline.Value);
+				}
+				this.Origin = origin;
+				this.Width = width;
+				this.Height = height;
+			}
+		}
+	}
+}

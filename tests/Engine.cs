@@ -1,0 +1,55 @@
+using OpenTK.Graphics.OpenGL;
+using TorvoTro.OFE;
+using TorvoTro.OFE.Graphics;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OFE.Tests
+{
+	/// <summary>Starts the engine once, in a real window, for every test that draws.</summary>
+	public class EngineFixture
+	{
+		public EngineFixture()
+		{
+			if (Core.glWindow == null)
+				Core.Init("OFE tests", 320, 240);
+		}
+	}
+
+	[CollectionDefinition("Engine")]
+	public class EngineCollection : ICollectionFixture<EngineFixture> { }
+
+	/// <summary>Runs updates and frames as the loop does, and reads back what was drawn.</summary>
+	public static class Frame
+	{
+		public static void Update(int count = 1)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Core.glWindow.ProcessEvents();
+				Core.Update();
+			}
+		}
+
+		public static void Draw()
+		{
+			Core.glWindow.ProcessEvents();
+			DrawCycle.Draw();
+		}
+
+		/// <summary>The colour at a point of the window (top left is 0, 0) in the frame last drawn (Mesa keeps the back buffer after a swap).</summary>
+		public static Color Pixel(int x, int y)
+		{
+			byte[] rgba = new byte[4];
+			GL.ReadBuffer(ReadBufferMode.Back);
+			GL.ReadPixels(x, Core.glWindow.ClientRectangle.Height - 1 - y, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, rgba);
+			return new Color(rgba[0] / 255f, rgba[1] / 255f, rgba[2] / 255f, rgba[3] / 255f);
+		}
+
+		public static bool Near(Color a, Color b)
+		{
+			return System.Math.Abs(a.R - b.R) < 0.02f && System.Math.Abs(a.G - b.G) < 0.02f && System.Math.Abs(a.B - b.B) < 0.02f;
+		}
+	}
+}
