@@ -32,6 +32,22 @@ namespace OFE.Tests
 			}
 		}
 
+		/// <summary>
+		/// Handles the window's events until the condition holds twice in a row (the X server
+		/// answers a resize later), for two seconds at most.
+		/// </summary>
+		public static bool Until(System.Func<bool> condition)
+		{
+			for (int i = 0, held = 0; i < 100; i++)
+			{
+				System.Threading.Thread.Sleep(20);
+				Core.glWindow.ProcessEvents();
+				held = condition() ? held + 1 : 0;
+				if (held == 2) return true;
+			}
+			return false;
+		}
+
 		public static void Draw()
 		{
 			Core.glWindow.ProcessEvents();

@@ -223,8 +223,9 @@ namespace TorvoTro.OFE.Graphics {
 					width = Mather.Round((float)height * LockedAspectRatio);
 				}
 			}
-			Core.glWindow.Width = width;
-			Core.glWindow.Height = height;
+			// Both sides at once: the window reports a new size only when X answers, so setting
+			// Width and then Height would resize with the old width.
+			Core.glWindow.ClientSize = new System.Drawing.Size(width, height);
 			// The mode is requested at 32 bits per pixel and 60 Hz.
 			DisplayDevice.Default.ChangeResolution(width, height, 32, 60);
 			OFE2D.Stage.RecenterAll();
@@ -240,8 +241,9 @@ namespace TorvoTro.OFE.Graphics {
 					width = Mather.Round((float)height * LockedAspectRatio);
 				}
 			}
-			Core.glWindow.Width = width;
-			Core.glWindow.Height = height;
+			// Both sides at once: the window reports a new size only when X answers, so setting
+			// Width and then Height would resize with the old width.
+			Core.glWindow.ClientSize = new System.Drawing.Size(width, height);
 			OFE2D.Stage.RecenterAll();
 		}
 		/// <summary>Changes the size of the game to maintain the specified resolution.</summary>
