@@ -2,6 +2,7 @@ using System;
 using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
 using TorvoTro.OFE.Graphics.OFE2D;
+using TorvoTro.OFE.Graphics.OFE3D;
 
 // A short game on OFE: one window, one stage with a sprite and a box.
 // Run with a number of seconds as its argument to close by itself after that long.
@@ -17,6 +18,11 @@ static class Program
 		Sprite sprite = new Sprite(stage, assets + "sprite.png", 0.5f);
 		sprite.Position = new Coord(100, 100);
 		Shape.Box(stage, 0, Color.Red, Color.White, 2, 0.4f, 500, 100, 700, 250);
+
+		// 3D: a cube read from a .x file, in a scene drawn under the stage, seen from an angle.
+		Scene scene = new Scene(2f);
+		Model cube = new Model(scene, true, assets + "cube");
+		scene.Camera.Position = new Vector(5, -6, 4);
 
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;

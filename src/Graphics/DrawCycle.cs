@@ -1,6 +1,7 @@
 using System;
 using OpenTK.Graphics.OpenGL;
 using TorvoTro.OFE.Graphics.OFE2D;
+using TorvoTro.OFE.Graphics.OFE3D;
 
 namespace TorvoTro.OFE.Graphics {
 	/// <summary>
@@ -198,9 +199,30 @@ namespace TorvoTro.OFE.Graphics {
 		internal static void Finish2d() {
 			finish();
 		}
-		internal static void Start3d() {
+		internal static void Start3d(Scene scene) {
 			start();
 			ClearDepthBuffer();
+			Camera3D camera = scene.Camera;
+			projection = camera.GetProjectionMatrix();
+			view = Matrix.CreateLookAt(camera.Position, camera.Target.Position, Vector.Up);
+			// send rebuilds the view in GL from GetRotation, and its GL.Rotate calls (about X,
+			// then GL Z, then GL Y, with Y and Z swapped) compose to the transpose of the
+			// rotation they are read from; so the rotation part is handed over transposed, and
+			// send then reproduces the look-at exactly, in GL's swapped axes.
+			float swap;
+			swap = view.M12; view.M12 = view.M21; view.M21 = swap;
+			swap = view.M13; view.M13 = view.M31; view.M31 = swap;
+			swap = view.M23; view.M23 = view.M32; view.M32 = swap;
+			GL.MatrixMode(MatrixMode.Projection);
+			GL.LoadMatrix(projection.ToArray());
+			// Before the perspective, GL's eye space is turned back into view space: its Y and Z
+			// swapped back, and X mirrored, so that view-space +X is drawn toward the left edge as
+			// Camera3D.Unproject takes it.
+			GL.MultMatrix(new float[] { -1, 0, 0, 0, 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 1 });
+			GL.Viewport(0, 0, Core.glWindow.ClientRectangle.Width, Core.glWindow.ClientRectangle.Height);
+			GL.Enable(EnableCap.DepthTest);
+			GL.MatrixMode(MatrixMode.Modelview);
+			Display.LogErrors();
 		}
 		internal static void Finish3d() {
 			finish();

@@ -1120,11 +1120,11 @@ public float Far = 10000f;
             // The horizontal offset runs from 1 at the left edge through 0 at screen centre to -1
             // at the right edge, multiplied by the aspect ratio and the tangent of half the field
             // of view; for example, on an 800-wide display a coordinate X of 200 gives 1 - 200/400
-            // = 0.5.
-            var width = Mather.Tan(Mather.RevolutionsToRadians(this.FieldOfView * 0.5F)) * ((1F - (coordinate.X / (Display.Width / 2))) * Display.AspectRatio);
+            // = 0.5. FieldOfView is in degrees and Mather.Tan takes revolutions.
+            var width = Mather.Tan(Mather.DegreesToRevolutions(this.FieldOfView * 0.5F)) * ((1F - (coordinate.X / (Display.Width / 2))) * Display.AspectRatio);
             // The vertical offset follows the same rule against half the display height, giving 1
             // at the top edge and -1 at the bottom.
-            var height = Mather.Tan(Mather.RevolutionsToRadians(this.FieldOfView * 0.5F)) * (1F - (coordinate.Y / (Display.Height / 2)));
+            var height = Mather.Tan(Mather.DegreesToRevolutions(this.FieldOfView * 0.5F)) * (1F - (coordinate.Y / (Display.Height / 2)));
             // The point is built in view space, where the camera looks down negative Z, so the
             // depth is negated.
             var center = new Vector(width * depth, height * depth, depth * -1);

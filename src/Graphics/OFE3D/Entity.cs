@@ -43,9 +43,17 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			children.Add(child);
 		}
 
-		/// <summary>Turns the entity toward another.</summary>
+		/// <summary>
+		/// Turns the entity toward another: its front, +Y before any turn, is pitched up or down and
+		/// yawed about Z until it points at the target. Roll is left alone.
+		/// </summary>
 		public void Face(Entity target)
 		{
+			Vector to = target.AbsolutePosition - AbsolutePosition;
+			if (to == Vector.Zero)
+				return;
+			Yaw = Mather.RevolutionsToDegrees(Mather.Atan2(-to.X, to.Y));
+			Pitch = Mather.RevolutionsToDegrees(Mather.Atan2(to.Z, (float)System.Math.Sqrt(to.X * to.X + to.Y * to.Y)));
 		}
 
 		/// <summary>Takes the entity out of its scene.</summary>

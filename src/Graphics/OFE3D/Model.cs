@@ -125,6 +125,33 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			if (source == null || source.BadFile)
 				return;
 
+            DrawCycle.SetShader(null);
+            DrawCycle.SetTexture(null);
+            Vector at = AbsolutePosition;
+            Matrix placement = Matrix.CreateScale(Scale.X, Scale.Y, Scale.Z) * Matrix.CreateFromYawPitchRoll(Yaw, Pitch, Roll) * Matrix.CreateTranslation(at.X, at.Y, at.Z);
+            // A fixed light, so that faces turned differently get different shades.
+            Vector light = Vector.Normalize(new Vector(1, 2, 3));
+            foreach (Mesh mesh in source.Meshes)
+            {
+                // The mesh sits at its bone's offset, as Ray.Intersects places it.
+                Vector bone = mesh.ParentBone.AbsolutePosition;
+                Matrix world = Matrix.CreateTranslation(bone.X, bone.Y, bone.Z) * placement;
+                DrawCycle.World = world;
+                Vertex[] vertices = new Vertex[mesh.Vertices.Length];
+                for (int i = 0; i < vertices.Length; i++)
+                    vertices[i] = new Vertex() { Position = mesh.Vertices[i] };
+                foreach (Poly polygon in mesh.Polygons)
+                {
+                    Vector a = mesh.Vertices[polygon.V1] * world;
+                    Vector normal = Vector.Normalize(Vector.Cross(mesh.Vertices[polygon.V2] * world - a, mesh.Vertices[polygon.V3] * world - a));
+                    float shade = 0.3f + 0.7f * Math.Abs(Vector.Dot(normal, light));
+                    Color color = new Color(shade, shade, shade);
+                    // Poly.Out copies the vertices as it adds them, so each face can take its own colour.
+                    vertices[polygon.V1].Color = vertices[polygon.V2].Color = vertices[polygon.V3].Color = color;
+                    polygon.Out(vertices);
+                }
+            }
+            DrawCycle.World = Matrix.Identity;
         }
     }
 }

@@ -107,7 +107,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 				return;
 
 			// All children draw between Start3d and Finish3d.
-			DrawCycle.Start3d();
+			DrawCycle.Start3d(this);
 
 			foreach (Entity e in children)
 			{ e.Draw(); }
