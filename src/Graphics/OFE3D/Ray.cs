@@ -42,10 +42,10 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 				Vector[] vertices = new Vector[mesh.Vertices.Length];
 				mesh.Vertices.CopyTo(vertices, 0);
 
-				// Order: mesh offset from the bone, then the model's rotation, then its position;
-				// scale is not applied.
+				// Order: mesh offset from the bone, then the model's rotation, then its position in
+				// the scene, as Model.Draw places it; scale is not applied.
 				Matrix world = meshMatrix * Matrix.CreateFromYawPitchRoll(model.Yaw, model.Pitch, model.Roll) *
-									Matrix.CreateTranslation(model.X, model.Y, model.Z);
+									Matrix.CreateTranslation(model.AbsolutePosition.X, model.AbsolutePosition.Y, model.AbsolutePosition.Z);
 				for (int i = 0; i < vertices.Length; i++)
 				{
 					vertices[i] = TorvoTro.OFE.Graphics.Vector.Transform(vertices[i], world);
@@ -154,8 +154,8 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 				return null;
 			}
 			// The result is a multiple of Direction and can be negative, meaning a hit behind the
-			// source.
-			return new float?((-TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Source - TorvoTro.OFE.Graphics.Vector.Zero) / TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Direction)));
+			// source. The plane holds the points p with Dot(Normal, p) + Distance = 0.
+			return new float?((-(TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Source) + plane.Distance) / TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Direction)));
 		}
 	}
 }
