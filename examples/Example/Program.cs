@@ -18,6 +18,9 @@ static class Program
 		sprite.Position = new Coord(100, 100);
 		Shape.Box(stage, 0, Color.Red, Color.White, 2, 0.4f, 500, 100, 700, 250);
 
+		// The mouse, with a cursor sprite that follows the pointer.
+		TorvoTro.OFE.Input.Mouse.Default.Show(assets + "cursor.png");
+
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;
 		Core.OnUpdate += (s, e) => { if (++updates >= seconds * Core.SetLPS) Core.Exit(); };

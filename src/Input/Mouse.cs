@@ -47,6 +47,9 @@ namespace TorvoTro.OFE.Input
 
                 // Built after the list exists; this also registers it with UpdateAll.
                 Default = new Mouse(1);
+                // The real pointer's cursor sprite may be shown (nothing in the window reports the
+                // pointer entering or leaving it; IsOnScreen covers that).
+                Default.ShouldBeVisible = true;
 
                 Debug.LogSuccess("The mouse has been initialized!");
             }
@@ -219,9 +222,9 @@ namespace TorvoTro.OFE.Input
         {
             if (IsActive)
             {
-                // This always reads device 1 through OpenTK, whatever this mouse's Index is. The
-                // result goes into a static shared by every instance.
-                glMouse = OpenTK.Input.Mouse.GetState(1);
+                // This always reads device 0 through OpenTK (the pointer), whatever this mouse's
+                // Index is. The result goes into a static shared by every instance.
+                glMouse = OpenTK.Input.Mouse.GetState(0);
 
                 if (Cursor != null)
                 {
@@ -248,12 +251,12 @@ namespace TorvoTro.OFE.Input
                 {
                     // Scroll is the wheel change since the last Update, e.g. totals 7 then 9 give
                     // 2. While off screen it keeps whatever value it last had.
-                    Scroll = glMouse.Wheel - scrollWheelLastFrame;
+                    Scroll = Core.glWindow.Mouse.Wheel - scrollWheelLastFrame;
                 }
 
                 // The stored total moves forward even while the pointer is off screen. Wheel turns
                 // made off screen are therefore never reported once the pointer returns.
-                scrollWheelLastFrame = glMouse.Wheel;
+                scrollWheelLastFrame = Core.glWindow.Mouse.Wheel;
 
                 // In full screen the pointer is pushed back to between 0 and Width - 1 (or Height
                 // - 1), e.g. X 1920 on a 1920-wide display becomes 1919. This goes through the X
