@@ -120,10 +120,10 @@ namespace TorvoTro.OFE.GUI
 					Arrange(Direction.Down, -Origin.X + Padding, -Origin.Y + Padding, 0f, menuItems.ToArray());
 					break;
 				case Align.Center:
-					Arrange(Direction.Down, -Origin.X + Width / 2f + Padding, -Origin.Y + Padding, 0f, menuItems.ToArray());
+					Arrange(Direction.Down, -Origin.X + Width / 2f, -Origin.Y + Padding, 0f, menuItems.ToArray());
 					break;
 				case Align.Right:
-					Arrange(Direction.Down, -Origin.X + Width + Padding, -Origin.Y + Padding, 0f, menuItems.ToArray());
+					Arrange(Direction.Down, -Origin.X + Width - Padding, -Origin.Y + Padding, 0f, menuItems.ToArray());
 					break;
 			}
 			setAbsolutePosition();
