@@ -21,6 +21,16 @@ static class Program
 		// The mouse, with a cursor sprite that follows the pointer.
 		TorvoTro.OFE.Input.Mouse.Default.Show(assets + "cursor.png");
 
+		// A right click opens a drop-down menu of three items at the pointer; a click on one is reported.
+		Font menuFont = new Font();
+		Core.OnUpdate += (s, e) => {
+			if (!TorvoTro.OFE.Input.Mouse.Default.RightClick()) return;
+			var menu = new TorvoTro.OFE.GUI.DropDownMenu(assets + "skin.png", new TorvoTro.OFE.GUI.MenuItem("Open", menuFont), new TorvoTro.OFE.GUI.MenuItem("Save", menuFont), new TorvoTro.OFE.GUI.MenuItem("Quit", menuFont));
+			menu.BorderHue = Color.White;
+			menu.BackgroundHue = new Color(0.2f, 0.2f, 0.2f);
+			menu.OnClick += (sender, a) => Console.WriteLine("Menu item " + (menu.MenuItems.IndexOf((TorvoTro.OFE.GUI.MenuItem)sender) + 1) + " clicked");
+		};
+
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;
 		Core.OnUpdate += (s, e) => { if (++updates >= seconds * Core.SetLPS) Core.Exit(); };
