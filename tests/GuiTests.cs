@@ -15,7 +15,7 @@ namespace OFE.Tests
 		// Sizes are given here, as a game's Font would measure them.
 		static MenuItem item(float width, float height = 20f)
 		{
-			MenuItem m = new MenuItem("item", new Font("DejaVu Sans", 12));
+			MenuItem m = new MenuItem("item", new Font());
 			m.Width = width;
 			m.Height = height;
 			return m;
