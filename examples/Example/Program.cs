@@ -3,8 +3,10 @@ using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
 using TorvoTro.OFE.Graphics.OFE2D;
 using TorvoTro.OFE.Graphics.OFE3D;
+using TorvoTro.OFE.GUI;
+using TorvoTro.OFE.Input;
 
-// A short game on OFE: one window, one stage with a sprite and a box.
+// A short game on OFE: one window, a stage with a sprite and a box, a 3D scene, a cursor and a menu.
 // Run with a number of seconds as its argument to close by itself after that long.
 static class Program
 {
@@ -23,6 +25,19 @@ static class Program
 		Scene scene = new Scene(2f);
 		Model cube = new Model(scene, true, assets + "cube");
 		scene.Camera.Position = new Vector(5, -6, 4);
+
+		// The mouse, with a cursor sprite that follows the pointer.
+		Mouse.Default.Show(assets + "cursor.png");
+
+		// A right click opens a drop-down menu of three items at the pointer; a click on one is reported.
+		Font menuFont = new Font();
+		Core.OnUpdate += (s, e) => {
+			if (!Mouse.Default.RightClick()) return;
+			var menu = new DropDownMenu(assets + "skin.png", new MenuItem("Open", menuFont), new MenuItem("Save", menuFont), new MenuItem("Quit", menuFont));
+			menu.BorderHue = Color.White;
+			menu.BackgroundHue = new Color(0.2f, 0.2f, 0.2f);
+			menu.OnClick += (sender, a) => Console.WriteLine("Menu item " + (menu.MenuItems.IndexOf((MenuItem)sender) + 1) + " clicked");
+		};
 
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;
