@@ -18,6 +18,11 @@ static class Program
 		sprite.Position = new Coord(100, 100);
 		Shape.Box(stage, 0, Color.Red, Color.White, 2, 0.4f, 500, 100, 700, 250);
 
+		// Text: a line, and a wrapped box with one coloured word that reveals itself 1 character an update.
+		Font font = new Font("DejaVu Sans", 24);
+		new Text(stage, "OFE example", font, Font.Align.Center, Color.White, 0.2f, 400, 40);
+		new Text(stage, "A box of text wraps at word ends, with one [color=red]coloured[/color] word in it.", font, Font.Align.Left, 1, Color.White, 0.2f, 400, 330, 360);
+
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;
 		Core.OnUpdate += (s, e) => { if (++updates >= seconds * Core.SetLPS) Core.Exit(); };

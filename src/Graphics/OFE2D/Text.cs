@@ -233,7 +233,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <summary>
         /// Determines whether tags within the Text are evaluated and processed or included as written.
         /// </summary>
-            public bool EnableTags = true;
+            public bool EnableTags { get { return this.lineSplitter.EnableTags; } set { var text = this.content; this.lineSplitter.EnableTags = value; this.content = null; this.Set(text); } }
 
         private Font typeface;
 
