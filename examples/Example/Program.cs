@@ -21,6 +21,11 @@ static class Program
 		sprite.Position = new Coord(100, 100);
 		Shape.Box(stage, 0, Color.Red, Color.White, 2, 0.4f, 500, 100, 700, 250);
 
+		// Text: a line, and a wrapped box with one coloured word that reveals itself 1 character an update.
+		Font font = new Font("DejaVu Sans", 24);
+		new Text(stage, "OFE example", font, Font.Align.Center, Color.White, 0.2f, 400, 40);
+		new Text(stage, "A box of text wraps at word ends, with one [color=red]coloured[/color] word in it.", font, Font.Align.Left, 1, Color.White, 0.2f, 400, 330, 360);
+
 		// 3D: a cube read from a .x file, in a scene drawn under the stage, seen from an angle.
 		Scene scene = new Scene(2f);
 		Model cube = new Model(scene, true, assets + "cube");
@@ -30,7 +35,7 @@ static class Program
 		Mouse.Default.Show(assets + "cursor.png");
 
 		// A right click opens a drop-down menu of three items at the pointer; a click on one is reported.
-		Font menuFont = new Font();
+		Font menuFont = new Font("DejaVu Sans", 16);
 		Core.OnUpdate += (s, e) => {
 			if (!Mouse.Default.RightClick()) return;
 			var menu = new DropDownMenu(assets + "skin.png", new MenuItem("Open", menuFont), new MenuItem("Save", menuFont), new MenuItem("Quit", menuFont));
