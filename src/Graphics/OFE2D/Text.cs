@@ -889,17 +889,17 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <summary>
         /// Gets the on-screen height of the <see cref="TileMap" />, or scales the map to the given height.
         /// </summary>
-        public override float Height { get { return Rows * TileSize.Y * ScaleHeight; } set { ScaleHeight = ((Rows * TileSize.Y) / value); } }
+        public override float Height { get { return Rows * TileSize.Y * ScaleHeight; } set { ScaleHeight = (value / (Rows * TileSize.Y)); } }
  
         /// <summary>
         /// Gets the on-screen width of the <see cref="TileMap" />, or scales the map to the given width.
         /// </summary>
-        public override float Width { get { return Columns * TileSize.X * ScaleWidth; } set { ScaleWidth = ((Columns * TileSize.X) / value); } }
+        public override float Width { get { return Columns * TileSize.X * ScaleWidth; } set { ScaleWidth = (value / (Columns * TileSize.X)); } }
 
         /// <summary>
         /// The on-screen Y relative to the player`s view coordinate of the top border of the tilemap.
         /// </summary>
-        public float Top { get { return (Y * ScaleHeight) - Origin.Y; } }
+        public float Top { get { return Y - Origin.Y; } }
 
         /// <summary>
         /// The on-screen Y relative to the player`s view coordinate of the bottom border of the tilemap.
@@ -909,7 +909,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <summary>
         /// The on-screen X relative to the player`s view coordinate of the left border of the tilemap.
         /// </summary>
-        public float Left { get { return (X * ScaleWidth) - Origin.X; } }
+        public float Left { get { return X - Origin.X; } }
 
         /// <summary>
         /// The on-screen X relative to the player`s view coordinate of the right border of the tilemap.
@@ -985,7 +985,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                 if (this.Flip != Flip.None) { return CoordInt.Zero; }
                 // The first visible tile comes from how far the stage's top-left lies past the
                 // map's edge, measured in tiles and clamped at zero.
-                var first = new CoordInt(Mather.Floor((this.Stage.Left - this.Left) / this.TileSize.X), Mather.Floor((this.Stage.Top - this.Top) / this.TileSize.Y));
+                var first = new CoordInt(Mather.Floor((this.Stage.Left - this.Left) / (this.TileSize.X * this.ScaleWidth)), Mather.Floor((this.Stage.Top - this.Top) / (this.TileSize.Y * this.ScaleHeight)));
                 if (first.X < 0) { first.X = 0; }
                 if (first.Y < 0) { first.Y = 0; }
                 return first;
@@ -1001,7 +1001,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                 // The span adds one extra tile, and extra rows to cover Rise, so partly visible
                 // and raised tiles at the edge are still drawn; the result is clamped to the last
                 // column and row.
-                var last = new CoordInt(first.X + Mather.Ceiling(this.Stage.Width / this.TileSize.X) + 1, first.Y + Mather.Ceiling(this.Stage.Height / this.TileSize.Y + this.Rise / this.TileSize.Y) + 1);
+                var last = new CoordInt(first.X + Mather.Ceiling(this.Stage.Width / (this.TileSize.X * this.ScaleWidth)) + 1, first.Y + Mather.Ceiling(this.Stage.Height / (this.TileSize.Y * this.ScaleHeight) + this.Rise / this.TileSize.Y) + 1);
                 if (last.X >= this.Columns) { last.X = this.Columns - 1; }
                 if (last.Y >= this.Rows) { last.Y = this.Rows - 1; }
                 return last;
