@@ -84,6 +84,22 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void ARaisedTileReachesAboveItsCell()
+		{
+			Stage stage = new Stage(1f);
+			// Cut 8 by 4 with a rise of 4: the tile's 8 atlas rows are drawn 4 pixels above the cell at y 110.
+			TileMap map = new TileMap(stage, atlas(), new Coord(20, 20), new Coord(8, 4), 4, 1, 4) { Gutter = 1 };
+			try
+			{
+				Frame.Draw();
+				Assert.True(Frame.Near(Red, Frame.Pixel(124, 107)));
+				Assert.True(Frame.Near(Display.BackgroundColor, Frame.Pixel(124, 105)));
+				Assert.True(Frame.Near(Red, Frame.Pixel(124, 128)));
+			}
+			finally { map.Texture.Dispose(); stage.Dispose(); }
+		}
+
+		[Fact]
 		public void ShiftWrapsTilesAroundTheEdges()
 		{
 			Stage stage = new Stage(1f);

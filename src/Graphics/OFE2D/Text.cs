@@ -850,7 +850,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 
             for (var y = firstTiles.Y; y < lastTiles.Y; ++y) {
                 for (var x = firstTiles.X; x < lastTiles.X; ++x) {
-                    topLefts[x, y] = new Coord(x * this.TileSize.X, y * this.TileSize.Y);
+                    topLefts[x, y] = new Coord(x * this.TileSize.X, y * this.TileSize.Y - this.Rise);
                     bottomRights[x, y] = new Coord((x + 1) * this.TileSize.X, (y + 1) * this.TileSize.Y);
                     // Each cell on the atlas is SourceSize plus a gutter on both sides, and Rise
                     // is added vertically; for example, SourceSize 16, Gutter 1 and Rise 8 make a
