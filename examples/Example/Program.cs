@@ -6,7 +6,8 @@ using TorvoTro.OFE.Graphics.OFE3D;
 using TorvoTro.OFE.GUI;
 using TorvoTro.OFE.Input;
 
-// A short game on OFE: one window, a stage with a sprite and a box, a 3D scene, a cursor and a menu.
+// A short game on OFE: a stage with a sprite, a box, text and a tile map over a 3D scene, a cursor
+// and a menu, faded in from black.
 // Run with a number of seconds as its argument to close by itself after that long.
 static class Program
 {
@@ -24,7 +25,7 @@ static class Program
 		// Text: a line, and a wrapped box with one coloured word that reveals itself 1 character an update.
 		Font font = new Font("DejaVu Sans", 24);
 		new Text(stage, "OFE example", font, Font.Align.Center, Color.White, 0.2f, 400, 40);
-		new Text(stage, "A box of text wraps at word ends, with one [color=red]coloured[/color] word in it.", font, Font.Align.Left, 1, Color.White, 0.2f, 400, 330, 360);
+		new Text(stage, "A box of text wraps at word ends, with one [color=red]coloured[/color] word in it.", font, Font.Align.Left, 1, Color.White, 0.2f, 600, 470, 360);
 
 		// 3D: a cube read from a .x file, in a scene drawn under the stage, seen from an angle.
 		Scene scene = new Scene(2f);
@@ -43,6 +44,15 @@ static class Program
 			menu.BackgroundHue = new Color(0.2f, 0.2f, 0.2f);
 			menu.OnClick += (sender, a) => Console.WriteLine("Menu item " + (menu.MenuItems.IndexOf((MenuItem)sender) + 1) + " clicked");
 		};
+
+		// A 4 by 2 tile map around (300, 450): tiles 0..3 of the atlas, one flipped, one empty.
+		TileMap map = new TileMap(stage, new Texture(assets + "tiles.png"), new Coord(32, 32), new Coord(32, 32), 4, 2, 0);
+		map.Position = new Coord(300, 450);
+		for (int i = 0; i < 8; i++) map[i % 4, i / 4] = new CoordInt(i % 4, 0);
+		map.Layout[1, 1].Flip = Flip.Horizontal;
+		map[2, 1] = new CoordInt(-1, 0);
+
+		Fade.In(Color.Black, 2);
 
 		int updates = 0;
 		float seconds = args.Length > 0 ? float.Parse(args[0]) : float.PositiveInfinity;
