@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using OpenTK.Graphics.OpenGL;
 using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
 using TorvoTro.OFE.Graphics.OFE2D;
@@ -121,6 +122,12 @@ namespace OFE.Tests
 				Sprite shown = new Sprite(outer, target, 0.5f);
 				shown.Position = new Coord(100, 100);
 				Frame.Draw();
+				// The texture itself holds what the stage drew: row 0 is the stage's top.
+				byte[] texels = new byte[64 * 32 * 4];
+				GL.BindTexture(TextureTarget.Texture2D, target.glTextureID);
+				GL.GetTexImage(TextureTarget.Texture2D, 0, PixelFormat.Rgba, PixelType.UnsignedByte, texels);
+				Assert.Equal(new byte[] { 255, 0, 0, 255 }, new[] { texels[0], texels[1], texels[2], texels[3] });
+				Assert.Equal(new byte[] { 0, 0, 255, 255 }, new[] { texels[(20 * 64 + 40) * 4], texels[(20 * 64 + 40) * 4 + 1], texels[(20 * 64 + 40) * 4 + 2], texels[(20 * 64 + 40) * 4 + 3] });
 				Assert.True(Frame.Near(Color.Red, Frame.Pixel(104, 104)));
 				Assert.True(Frame.Near(Color.Blue, Frame.Pixel(150, 120)));
 			}
