@@ -63,6 +63,19 @@ namespace OFE.Tests
 			return new Color(rgba[0] / 255f, rgba[1] / 255f, rgba[2] / 255f, rgba[3] / 255f);
 		}
 
+		/// <summary>Writes a plain 8 by 8 image of one colour to the temp folder and gives its path.</summary>
+		public static string Image(string name, System.Drawing.Color color)
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), name);
+			using (var bitmap = new System.Drawing.Bitmap(8, 8))
+			{
+				using (var g = System.Drawing.Graphics.FromImage(bitmap))
+					g.Clear(color);
+				bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+			}
+			return file;
+		}
+
 		public static bool Near(Color a, Color b)
 		{
 			return System.Math.Abs(a.R - b.R) < 0.02f && System.Math.Abs(a.G - b.G) < 0.02f && System.Math.Abs(a.B - b.B) < 0.02f;

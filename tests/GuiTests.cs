@@ -10,7 +10,7 @@ namespace OFE.Tests
 	[Collection("Engine")]
 	public class GuiTests
 	{
-		static readonly string skin = MouseTests.Image("ofe-skin.png", System.Drawing.Color.White);
+		static readonly string skin = Frame.Image("ofe-skin.png", System.Drawing.Color.White);
 
 		// Sizes are given here, as a game's Font would measure them.
 		static MenuItem item(float width, float height = 20f)

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.IO;
 using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
 using TorvoTro.OFE.Graphics.OFE2D;
@@ -24,18 +23,6 @@ namespace OFE.Tests
 			System.Threading.Thread.Sleep(50);
 		}
 
-		internal static string Image(string name, System.Drawing.Color color)
-		{
-			string file = Path.Combine(Path.GetTempPath(), name);
-			using (var bitmap = new System.Drawing.Bitmap(8, 8))
-			{
-				using (var g = System.Drawing.Graphics.FromImage(bitmap))
-					g.Clear(color);
-				bitmap.Save(file, System.Drawing.Imaging.ImageFormat.Png);
-			}
-			return file;
-		}
-
 		static void reset(Mouse mouse)
 		{
 			if (mouse.Cursor != null)
@@ -49,7 +36,7 @@ namespace OFE.Tests
 		public void PointerMovesClicksAndWheelReachTheDefaultMouseAndTheCursorFollows()
 		{
 			Mouse mouse = Mouse.Default;
-			mouse.Show(Image("ofe-cursor.png", System.Drawing.Color.Red));
+			mouse.Show(Frame.Image("ofe-cursor.png", System.Drawing.Color.Red));
 			try
 			{
 				Xdo("", 100, 80);
@@ -121,7 +108,7 @@ namespace OFE.Tests
 
 				Xdo("", 60, 60);
 				Frame.Update();
-				mouse.Show(Image("ofe-cursor.png", System.Drawing.Color.Red));
+				mouse.Show(Frame.Image("ofe-cursor.png", System.Drawing.Color.Red));
 				Sprite first = mouse.Cursor;
 				mouse.Hide();
 				Frame.Update();
@@ -129,7 +116,7 @@ namespace OFE.Tests
 				Assert.False(first.IsActive);
 
 				// A new sprite replaces (and disposes) the old one but stays hidden until Show().
-				Sprite second = new Sprite(Stage.System, Image("ofe-cursor2.png", System.Drawing.Color.Blue), 0.1f);
+				Sprite second = new Sprite(Stage.System, Frame.Image("ofe-cursor2.png", System.Drawing.Color.Blue), 0.1f);
 				mouse.Show(second);
 				Assert.Null(first.Stage);
 				Assert.False(second.IsActive);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using OpenTK.Graphics.OpenGL;
 using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
@@ -13,25 +12,13 @@ namespace OFE.Tests
 	{
 		static readonly Color green = new Color(0, 1, 0);
 
-		static string image(System.Drawing.Color color)
-		{
-			string file = Path.Combine(Path.GetTempPath(), "ofe-test-" + color.Name + ".png");
-			using (var bitmap = new System.Drawing.Bitmap(8, 8))
-			{
-				using (var g = System.Drawing.Graphics.FromImage(bitmap))
-					g.Clear(color);
-				bitmap.Save(file);
-			}
-			return file;
-		}
-
 		[Fact]
 		public void StageDrawsSpritesAndBoxesWhereTheyStand()
 		{
 			Stage stage = new Stage(1f);
 			try
 			{
-				Sprite sprite = new Sprite(stage, image(System.Drawing.Color.Blue), 0.5f);
+				Sprite sprite = new Sprite(stage, Frame.Image("ofe-blue.png", System.Drawing.Color.Blue), 0.5f);
 				sprite.Position = new Coord(20, 20);
 				sprite.ScaleWidth = 2;
 				Shape box = Shape.Box(stage, 0, green, null, 0, 0.5f, 100, 50, 150, 100);

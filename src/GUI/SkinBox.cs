@@ -35,22 +35,9 @@ namespace TorvoTro.OFE.GUI
 			float[] ys = { -Origin.Y, -Origin.Y + bh, -Origin.Y + Height - bh, -Origin.Y + Height };
 			float[] uv = { 0f, 1f / 3f, 2f / 3f, 1f };
 
-			DrawCycle.SetShader(Shader);
-			DrawCycle.SetTexture(skin);
 			for (int row = 0; row < 3; row++)
 				for (int col = 0; col < 3; col++)
-				{
-					Color color = row == 1 && col == 1 ? BackgroundHue : BorderHue;
-					color.A *= Opacity;
-					Vertex[] verts = { new Vertex(), new Vertex(), new Vertex(), new Vertex() };
-					verts[0].Set(xs[col], ys[row], 0, color, uv[col], uv[row]);
-					verts[1].Set(xs[col + 1], ys[row], 0, color, uv[col + 1], uv[row]);
-					verts[2].Set(xs[col + 1], ys[row + 1], 0, color, uv[col + 1], uv[row + 1]);
-					verts[3].Set(xs[col], ys[row + 1], 0, color, uv[col], uv[row + 1]);
-					DrawCycle.World = Matrix.CreateTranslation(X, Y, Z);
-					new Quad(0, 1, 2, 3).Out(verts);
-				}
-			DrawCycle.World = Matrix.Identity;
+					drawQuad(skin, row == 1 && col == 1 ? BackgroundHue : BorderHue, xs[col], ys[row], xs[col + 1], ys[row + 1], uv[col], uv[row], uv[col + 1], uv[row + 1]);
 		}
 	}
 }

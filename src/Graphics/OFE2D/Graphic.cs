@@ -56,14 +56,20 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 		/// opacity, tinted by color, with the whole of the texture (or none).
 		/// </summary>
 		protected void drawQuad(Texture texture, Color color) {
+			this.drawQuad(texture, color, -this.Origin.X, -this.Origin.Y, -this.Origin.X + this.Width, -this.Origin.Y + this.Height, 0, 0, 1, 1);
+		}
+
+		/// <summary>
+		/// Draws the area from left, top to right, bottom (relative to the graphic's Position) with
+		/// the graphic's scale, turn, flip and opacity, tinted by color, with the part u1, v1 to
+		/// u2, v2 of the texture (or none).
+		/// </summary>
+		protected void drawQuad(Texture texture, Color color, float left, float top, float right, float bottom, float u1, float v1, float u2, float v2) {
 			DrawCycle.SetShader(this.Shader);
 			DrawCycle.SetTexture(texture);
 			color.A *= this.Opacity;
-			float u1 = 0, v1 = 0, u2 = 1, v2 = 1;
 			if (this.Flip == Flip.Horizontal || this.Flip == Flip.Both) Mather.Swap(ref u1, ref u2);
 			if (this.Flip == Flip.Vertical || this.Flip == Flip.Both) Mather.Swap(ref v1, ref v2);
-			float left = -this.Origin.X, top = -this.Origin.Y;
-			float right = left + this.Width, bottom = top + this.Height;
 			Vertex[] verts = new Vertex[] { new Vertex(), new Vertex(), new Vertex(), new Vertex() };
 			verts[0].Set(left, top, 0, color, u1, v1);
 			verts[1].Set(right, top, 0, color, u2, v1);

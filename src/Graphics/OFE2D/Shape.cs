@@ -27,19 +27,12 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 			this.drawQuad(null, this.Fill);
 			if (this.Outline.HasValue && this.OutlineWidth > 0) {
 				// The outline is the four edges drawn inside the box.
-				float width = this.Width, height = this.Height;
-				Coord origin = this.Origin;
+				float left = -this.Origin.X, top = -this.Origin.Y, right = left + this.Width, bottom = top + this.Height;
 				float w = this.OutlineWidth;
-				float[,] edges = { { 0, 0, width, w }, { 0, height - w, width, w }, { 0, 0, w, height }, { width - w, 0, w, height } };
-				for (int i = 0; i < 4; i++) {
-					this.Origin = new Coord(origin.X - edges[i, 0], origin.Y - edges[i, 1]);
-					this.Width = edges[i, 2];
-					this.Height = edges[i, 3];
-					this.drawQuad(null, this.Outline.Value);
-				}
-				this.Origin = origin;
-				this.Width = width;
-				this.Height = height;
+				this.drawQuad(null, this.Outline.Value, left, top, right, top + w, 0, 0, 1, 1);
+				this.drawQuad(null, this.Outline.Value, left, bottom - w, right, bottom, 0, 0, 1, 1);
+				this.drawQuad(null, this.Outline.Value, left, top, left + w, bottom, 0, 0, 1, 1);
+				this.drawQuad(null, this.Outline.Value, right - w, top, right, bottom, 0, 0, 1, 1);
 			}
 		}
 	}
