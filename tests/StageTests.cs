@@ -145,6 +145,45 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void ShaderValuesChangedBetweenFramesShowOnTheNextFrame()
+		{
+			Stage stage = new Stage(1f);
+			try
+			{
+				ShaderProgram shader = new ShaderProgram(
+					"void main() { gl_Position = ftransform(); }",
+					"uniform float amount; void main() { gl_FragColor = vec4(1.0 - amount, amount, amount, 1.0); }");
+				shader.Values["amount"] = 0f;
+				Shape.Box(stage, 0, Color.Red, null, 0, 0.5f, 0, 0, 50, 50).Shader = shader;
+				Frame.Draw();
+				Assert.True(Frame.Near(Color.Red, Frame.Pixel(25, 25)));
+				shader.Values["amount"] = 1f;
+				Frame.Draw();
+				Assert.True(Frame.Near(new Color(0, 1, 1), Frame.Pixel(25, 25)));
+			}
+			finally { stage.Dispose(); }
+		}
+
+		[Fact]
+		public void StageWithADisposedTargetDrawsToTheScreen()
+		{
+			Stage first = new Stage(3f), stage = new Stage(2f);
+			Texture target = new Texture(64, 32);
+			try
+			{
+				Shape.Box(first, 0, Color.Red, null, 0, 0.5f, 200, 150, 250, 200);
+				stage.SetTarget(target);
+				stage.BackgroundColor = Color.Blue;
+				Shape.Box(stage, 0, green, null, 0, 0.5f, 20, 20, 60, 60);
+				target.Dispose();
+				Frame.Draw();
+				Assert.True(Frame.Near(green, Frame.Pixel(40, 40)));
+				Assert.True(Frame.Near(Color.Red, Frame.Pixel(225, 175)));
+			}
+			finally { first.Dispose(); stage.Dispose(); }
+		}
+
+		[Fact]
 		public void FadeOutCoversTheScreenThenFadeInUncoversIt()
 		{
 			int outs = 0, ins = 0;

@@ -145,8 +145,9 @@ namespace TorvoTro.OFE.Graphics {
 			start();
 			Mode2d = true;
 			Display.LogErrors();
-			target = stage.Target;
-			if (target != null && target.glIsMounted) {
+			// A disposed target is no longer mounted and counts as no target: the stage draws to the screen.
+			target = stage.Target != null && stage.Target.glIsMounted ? stage.Target : null;
+			if (target != null) {
 				if (Core.glWindow.glVersionMajor < 3) {
 					GL.Ext.BindFramebuffer(FramebufferTarget.Framebuffer, glFrameBufferID);
 					GL.Ext.FramebufferTexture2D(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2D, stage.Target.glTextureID, 0);
@@ -235,6 +236,9 @@ namespace TorvoTro.OFE.Graphics {
 			// Resetting position discards anything left in the buffer from an aborted cycle.
 			IsActive = true;
 			position = 0;
+			// Each cycle starts with no shader, so the first SetShader of a cycle hands its Values over.
+			GL.UseProgram(0);
+			ActiveShader = null;
 		}
 		static void finish() {
 			if (!IsActive) {
