@@ -68,6 +68,21 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void ARayMeetsAScaledModelWhereItIsDrawn()
+		{
+			Scene scene = new Scene(2f);
+			Model cube = new Model(scene, true, SceneTests.Write("cube", SceneTests.Cube));
+			try
+			{
+				// Scaled along X, then yawed a quarter turn, as Model.Draw places it: the -Y face stands at y = -2.
+				cube.Scale = new Vector(2, 1, 1);
+				cube.Yaw = 90;
+				Near(new Vector(0, -2, 0.5f), new Ray(new Vector(0, -5, 0.5f), new Vector(0, 1, 0)).Intersects(cube));
+			}
+			finally { scene.Dispose(); }
+		}
+
+		[Fact]
 		public void APlaneParallelToARayIsNeverHit()
 		{
 			Ray ray = new Ray(new Vector(0, 0, 5), new Vector(1, 0, 0));

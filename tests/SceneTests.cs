@@ -119,5 +119,25 @@ namespace OFE.Tests
 			}
 			finally { scene.Dispose(); }
 		}
+
+		[Fact]
+		public void HidingACompoundModelHidesItsModels()
+		{
+			Scene scene = new Scene(2f);
+			scene.Camera.Position = new Vector(5, -6, 4);
+			try
+			{
+				CompoundModel compound = new CompoundModel(scene, 1, Vector.Zero);
+				compound.Add(new ModelSource(Write("cube", Cube)), Vector.Zero);
+				Frame.Update();
+				Frame.Draw();
+				Assert.False(Frame.Near(Display.BackgroundColor, Frame.Pixel(160, 130)));
+				compound.Visible = false;
+				Frame.Update();
+				Frame.Draw();
+				Assert.True(Frame.Near(Display.BackgroundColor, Frame.Pixel(160, 130)));
+			}
+			finally { scene.Dispose(); }
+		}
 	}
 }

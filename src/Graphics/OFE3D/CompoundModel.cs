@@ -23,7 +23,8 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 
 		public CompoundModel(Scene scene, int slots, Vector position)
 		{
-			Scene = scene;
+			// The compound joins its scene as a Model does, so its Update runs.
+			scene.Add(this);
 			models = new List<Model>(slots);
 
 			for (int i = 0; i < slots; i++)

@@ -42,9 +42,9 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 				Vector[] vertices = new Vector[mesh.Vertices.Length];
 				mesh.Vertices.CopyTo(vertices, 0);
 
-				// Order: mesh offset from the bone, then the model's rotation, then its position in
-				// the scene, as Model.Draw places it; scale is not applied.
-				Matrix world = meshMatrix * Matrix.CreateFromYawPitchRoll(model.Yaw, model.Pitch, model.Roll) *
+				// Order: mesh offset from the bone, then the model's scale, its rotation and its
+				// position in the scene, as Model.Draw places it.
+				Matrix world = meshMatrix * Matrix.CreateScale(model.Scale.X, model.Scale.Y, model.Scale.Z) * Matrix.CreateFromYawPitchRoll(model.Yaw, model.Pitch, model.Roll) *
 									Matrix.CreateTranslation(model.AbsolutePosition.X, model.AbsolutePosition.Y, model.AbsolutePosition.Z);
 				for (int i = 0; i < vertices.Length; i++)
 				{
