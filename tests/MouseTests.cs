@@ -68,6 +68,15 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void SettingXAndYPutsThePointerAtThatPointOfTheWindow()
+		{
+			Mouse mouse = Mouse.Default;
+			mouse.X = 150 * Display.Scale.X;
+			mouse.Y = 90 * Display.Scale.Y;
+			Assert.True(Frame.Until(() => mouse.X == 150 * Display.Scale.X && mouse.Y == 90 * Display.Scale.Y), mouse.X + ", " + mouse.Y);
+		}
+
+		[Fact]
 		public void ButtonsArePressedHeldAndLiftedEachOnlyOnTheirOwnUpdates()
 		{
 			Mouse mouse = Mouse.Default;

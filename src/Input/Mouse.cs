@@ -170,10 +170,10 @@ namespace TorvoTro.OFE.Input
                 }
                 set
                 {
-                    // This maps a game value back to window pixels and moves the system cursor,
-                    // keeping its Y. Math.Round rounds halves to even, e.g. 101 at Scale.X 2 gives
-                    // 50.5, which becomes 50.
-                    System.Windows.Forms.Cursor.Position = new System.Drawing.Point(Mather.Round(value / Graphics.Display.Scale.X), System.Windows.Forms.Cursor.Position.Y);
+                    // This maps a game value back to window pixels, turns that into a screen point
+                    // and moves the system cursor there, keeping its Y. Math.Round rounds halves to
+                    // even, e.g. 101 at Scale.X 2 gives 50.5, which becomes 50.
+                    System.Windows.Forms.Cursor.Position = new System.Drawing.Point(Core.glWindow.PointToScreen(new System.Drawing.Point(Mather.Round(value / Graphics.Display.Scale.X), 0)).X, System.Windows.Forms.Cursor.Position.Y);
                 }
             }
 
@@ -186,7 +186,7 @@ namespace TorvoTro.OFE.Input
                 }
                 set
                 {
-                    System.Windows.Forms.Cursor.Position = new System.Drawing.Point(System.Windows.Forms.Cursor.Position.X, Mather.Round(value / Graphics.Display.Scale.Y));
+                    System.Windows.Forms.Cursor.Position = new System.Drawing.Point(System.Windows.Forms.Cursor.Position.X, Core.glWindow.PointToScreen(new System.Drawing.Point(0, Mather.Round(value / Graphics.Display.Scale.Y))).Y);
                 }
             }
 
