@@ -38,7 +38,8 @@ namespace TorvoTro.OFE
 		{
 			base.OnMouseMove(e);
 			if (Input.Mouse.Default != null)
-				Input.Mouse.Default.AbsolutePosition = new CoordInt(e.X, e.Y);
+				foreach (Input.Mouse mouse in Input.Mouse.all)
+					mouse.AbsolutePosition = new CoordInt(e.X, e.Y);
 		}
 
 		protected override void OnResize(EventArgs e)

@@ -77,6 +77,15 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void ASecondMouseIsGivenThePointersPosition()
+		{
+			Mouse second = new Mouse(2);
+			Xdo("", 70, 40);
+			Frame.Update();
+			Assert.Equal(new Coord(70 * Display.Scale.X, 40 * Display.Scale.Y), new Coord(second.X, second.Y));
+		}
+
+		[Fact]
 		public void ButtonsArePressedHeldAndLiftedEachOnlyOnTheirOwnUpdates()
 		{
 			Mouse mouse = Mouse.Default;

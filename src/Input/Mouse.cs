@@ -23,7 +23,7 @@ namespace TorvoTro.OFE.Input
         }
 
         #region Static
-            private static List<Mouse> all;
+            internal static List<Mouse> all;
             private bool[] buttonIsDown;
             private bool[] buttonWasDown;
 
