@@ -42,7 +42,7 @@ static class Program
 			var menu = new DropDownMenu(assets + "skin.png", new MenuItem("Open", menuFont), new MenuItem("Save", menuFont), new MenuItem("Quit", menuFont));
 			menu.BorderHue = Color.White;
 			menu.BackgroundHue = new Color(0.2f, 0.2f, 0.2f);
-			menu.OnClick += (sender, a) => Console.WriteLine("Menu item " + (menu.MenuItems.IndexOf((MenuItem)sender) + 1) + " clicked");
+			menu.OnClick += (sender, a) => { if (sender is MenuItem item) Console.WriteLine("Menu item " + (menu.MenuItems.IndexOf(item) + 1) + " clicked"); };
 		};
 
 		// A 4 by 2 tile map around (300, 450): tiles 0..3 of the atlas, one flipped, one empty.
