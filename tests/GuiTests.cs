@@ -89,6 +89,28 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void ARemovedItemIsNeitherDrawnNorReported()
+		{
+			int graphics = Stage.GUI.graphics.Count;
+			Mouse.Default.IsActive = true;
+			MenuItem removed = item(80);
+			DropDownMenu menu = new DropDownMenu(skin, 100, 100, item(60), removed);
+			object sender = null;
+			menu.OnClick += (s, e) => sender = s;
+			try
+			{
+				Frame.Update();
+				menu.RemoveMenuItem(removed);
+				Frame.Update();
+				Assert.Equal(graphics + 2, Stage.GUI.graphics.Count);
+				// Where the item, laid out at (5, 25) in the menu, would stand at the top level.
+				click(10, 30);
+				Assert.Null(sender);
+			}
+			finally { menu.Dispose(); removed.Dispose(); Mouse.Default.IsActive = false; Widget.Focus = null; }
+		}
+
+		[Fact]
 		public void TheMenuIsKeptInsideTheTitleSafeArea()
 		{
 			DropDownMenu low = new DropDownMenu(skin, 310, 230, item(80), item(80));

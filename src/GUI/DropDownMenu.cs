@@ -72,11 +72,12 @@ namespace TorvoTro.OFE.GUI
 			setBox();
 		}
 
+		/// <summary>Takes the items off the menu and disposes them, as the menu's own Dispose does.</summary>
 		public void RemoveMenuItem(params MenuItem[] items)
 		{
 			foreach (MenuItem item in items)
 			{
-				RemoveChild(item);
+				item.Dispose();
 				menuItems.Remove(item);
 			}
 
