@@ -68,6 +68,24 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void SettingXAndYPutsThePointerAtThatPointOfTheWindow()
+		{
+			Mouse mouse = Mouse.Default;
+			mouse.X = 150 * Display.Scale.X;
+			mouse.Y = 90 * Display.Scale.Y;
+			Assert.True(Frame.Until(() => mouse.X == 150 * Display.Scale.X && mouse.Y == 90 * Display.Scale.Y), mouse.X + ", " + mouse.Y);
+		}
+
+		[Fact]
+		public void ASecondMouseIsGivenThePointersPosition()
+		{
+			Mouse second = new Mouse(2);
+			Xdo("", 70, 40);
+			Frame.Update();
+			Assert.Equal(new Coord(70 * Display.Scale.X, 40 * Display.Scale.Y), new Coord(second.X, second.Y));
+		}
+
+		[Fact]
 		public void ButtonsArePressedHeldAndLiftedEachOnlyOnTheirOwnUpdates()
 		{
 			Mouse mouse = Mouse.Default;
