@@ -84,16 +84,33 @@ namespace OFE.Tests
 		}
 
 		[Fact]
+		public void AFlippedMapLargerThanTheStageIsDrawnWhole()
+		{
+			Stage stage = new Stage(1f);
+			// 40x30 cells of 20px mirrored on both axes about the view's centre: -240..560, -180..420.
+			TileMap map = new TileMap(stage, atlas(), new Coord(20, 20), new Coord(8, 8), 40, 30, 0) { Gutter = 1, Flip = Flip.Both };
+			try
+			{
+				Frame.Draw();
+				// Column 27 at the view's left and row 20 at its top, each mirrored tile blue then red.
+				Assert.True(Frame.Near(Blue, Frame.Pixel(4, 236)));
+				Assert.True(Frame.Near(Red, Frame.Pixel(316, 4)));
+			}
+			finally { map.Texture.Dispose(); stage.Dispose(); }
+		}
+
+		[Fact]
 		public void ARaisedTileReachesAboveItsCell()
 		{
 			Stage stage = new Stage(1f);
-			// Cut 8 by 4 with a rise of 4: the tile's 8 atlas rows are drawn 4 pixels above the cell at y 110.
+			// Cut 8 by 4 with a rise of 4, drawn 20 high: the rise is scaled as the tile is, so the
+			// tile's 8 atlas rows span y 90..130, 20 pixels above the cell at y 110 and its body.
 			TileMap map = new TileMap(stage, atlas(), new Coord(20, 20), new Coord(8, 4), 4, 1, 4) { Gutter = 1 };
 			try
 			{
 				Frame.Draw();
-				Assert.True(Frame.Near(Red, Frame.Pixel(124, 107)));
-				Assert.True(Frame.Near(Display.BackgroundColor, Frame.Pixel(124, 105)));
+				Assert.True(Frame.Near(Red, Frame.Pixel(124, 91)));
+				Assert.True(Frame.Near(Display.BackgroundColor, Frame.Pixel(124, 88)));
 				Assert.True(Frame.Near(Red, Frame.Pixel(124, 128)));
 			}
 			finally { map.Texture.Dispose(); stage.Dispose(); }

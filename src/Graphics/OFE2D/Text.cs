@@ -850,7 +850,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 
             for (var y = firstTiles.Y; y < lastTiles.Y; ++y) {
                 for (var x = firstTiles.X; x < lastTiles.X; ++x) {
-                    topLefts[x, y] = new Coord(x * this.TileSize.X, y * this.TileSize.Y - this.Rise);
+                    topLefts[x, y] = new Coord(x * this.TileSize.X, y * this.TileSize.Y - this.Rise * this.TileSize.Y / this.SourceSize.Y);
                     bottomRights[x, y] = new Coord((x + 1) * this.TileSize.X, (y + 1) * this.TileSize.Y);
                     // Each cell on the atlas is SourceSize plus a gutter on both sides, and Rise
                     // is added vertically; for example, SourceSize 16, Gutter 1 and Rise 8 make a
@@ -997,11 +997,13 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// </summary>
         public CoordInt Last {
             get {
+                // A flipped map is not culled, so it is drawn to its last column and row.
+                if (this.Flip != Flip.None) { return new CoordInt(this.Columns - 1, this.Rows - 1); }
                 var first = this.First;
                 // The span adds one extra tile, and extra rows to cover Rise, so partly visible
                 // and raised tiles at the edge are still drawn; the result is clamped to the last
                 // column and row.
-                var last = new CoordInt(first.X + Mather.Ceiling(this.Stage.Width / (this.TileSize.X * this.ScaleWidth)) + 1, first.Y + Mather.Ceiling(this.Stage.Height / (this.TileSize.Y * this.ScaleHeight) + this.Rise / this.TileSize.Y) + 1);
+                var last = new CoordInt(first.X + Mather.Ceiling(this.Stage.Width / (this.TileSize.X * this.ScaleWidth)) + 1, first.Y + Mather.Ceiling(this.Stage.Height / (this.TileSize.Y * this.ScaleHeight) + this.Rise / this.SourceSize.Y) + 1);
                 if (last.X >= this.Columns) { last.X = this.Columns - 1; }
                 if (last.Y >= this.Rows) { last.Y = this.Rows - 1; }
                 return last;
