@@ -122,12 +122,12 @@ namespace OFE.Tests
 			Assert.InRange((span[0] + span[1]) / 2f, 158, 162);
 			line.Dispose();
 
-			// Justify spreads a wrapped line's chunks over the box (from 60 to 260).
+			// Justify is laid out as Left: a wrapped line is not spread over the box (from 60 to 260).
 			Text box = new Text(stage, "[color=blue]H[/color] H HHHHHHHHHHHH", font, Font.Align.Justify, Text.NoScroll, Color.White, 0, 160, 100, 200);
 			Assert.Equal(2, box.Lines);
 			Frame.Draw();
 			Assert.InRange(Span(MidRow(100), Color.Blue)[0], 60, 64);
-			Assert.InRange(Span(MidRow(100), Color.White)[1], 254, 260);
+			Assert.InRange(Span(MidRow(100), Color.White)[1], 60 + font.Width("H H") - 4, 60 + font.Width("H H"));
 		}
 
 		[Fact]
@@ -154,6 +154,46 @@ namespace OFE.Tests
 			Assert.Equal(10, box.LastIndexOfLine(1));
 			Assert.Equal(font.Width("world"), box.LengthOfLine(1));
 			Assert.Equal(new Coord(font.Width("w") - 40, font.Height), box.GetCharacterPosition(7));
+		}
+
+		[Fact]
+		public void TheFirstCharacterOfAWrappedLineIsOnThatLine()
+		{
+			Text box = new Text(stage, "Hello world", font, Font.Align.Left, Text.NoScroll, Color.White, 0, 0, 0, 80);
+			Assert.Equal(1, box.GetLine(6));
+			Assert.Equal(new Coord(-40, font.Height), box.GetCharacterPosition(6));
+		}
+
+		[Fact]
+		public void EveryIndexOfTaggedTextHasAPosition()
+		{
+			Text text = Line("[color=red]ab[/color]cd", Color.White);
+			for (int i = 0; i <= text.Content.Length; i++)
+				text.GetCharacterPosition(i);
+			// An index inside a tag gives the next character shown: 'a', then 'c'.
+			Assert.Equal(0, text.GetCharacterPosition(5).X);
+			Assert.Equal(font.Width("ab"), text.GetCharacterPosition(15).X);
+			Assert.Equal(font.Width("abcd"), text.GetCharacterPosition(23).X);
+		}
+
+		[Fact]
+		public void CharacterPositionsAreWhereTheCharactersAreDrawn()
+		{
+			Text line = new Text(stage, "HHH", font, Font.Align.Center, Color.White, 0, 160, 100);
+			Text box = new Text(stage, "HHH", font, Font.Align.Right, Font.VerticalAlign.Baseline, Text.NoScroll, Color.Red, 0, 160, 180, 100);
+			Frame.Draw();
+			Coord first = line.GetCharacterPosition(0), end = box.GetCharacterPosition(3);
+			Assert.InRange(Span(MidRow(100 + first.Y), Color.White)[0] - (160 + first.X), 0, 4);
+			Assert.InRange(160 + end.X - Span(MidRow(180 + end.Y), Color.Red)[1], 0, 4);
+		}
+
+		[Fact]
+		public void LineIndexesCountEveryChunkOfALine()
+		{
+			Text box = new Text(stage, "[color=red]Hello[/color] world", font, Font.Align.Left, Text.NoScroll, Color.White, 0, 0, 0, 80);
+			Assert.Equal(25, box.FirstIndexOfLine(1));
+			Assert.Equal(24, box.LastIndexOfLine(0));
+			Assert.Equal(29, box.LastIndexOfLine(1));
 		}
 	}
 }

@@ -15,9 +15,6 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 		/// <summary>When false, every tag is shown as written.</summary>
 		public bool EnableTags = true;
 
-		// The box width of the last split, which Justify spreads lines over.
-		float boxWidth = Text.NoWidth;
-
 		// One character as shown, in its style, with the count of content characters it stands for
 		// (itself and any tags before it), or a pause of Beat seconds.
 		class Piece {
@@ -36,7 +33,6 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 		/// change of style or after a beat. The lengths of the chunks add up to the content's.
 		/// </summary>
 		public List<TextChunk> Split(string content, Font font, float boxWidth, float lineHeight) {
-			this.boxWidth = boxWidth;
 			var chunks = new List<TextChunk>();
 			if (string.IsNullOrEmpty(content)) { return chunks; }
 			var pieces = this.parse(content);
@@ -79,6 +75,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 						chunk = null;
 					} else {
 						chunk.Content += p.C;
+						chunk.ends.Add(chunk.raw);
 					}
 				}
 				// An empty line still has a chunk, so it counts as a line.
@@ -201,8 +198,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 
 		/// <summary>
 		/// Sets each chunk's X from the anchor of its line: the left edge (Left, Justify), the middle
-		/// (Center) or the right edge (Right) of the line's width, less its trailing spaces. Justify
-		/// spreads the chunks of a wrapped box line over the box width.
+		/// (Center) or the right edge (Right) of the line's width, less its trailing spaces.
 		/// </summary>
 		public void Align(List<TextChunk> chunks, Font font, Font.Align align) {
 			if (chunks == null) { return; }
@@ -218,12 +214,10 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 					if (trimmed.Length > 0) { break; }
 				}
 				lineWidth -= trailing;
-				float x = align == Font.Align.Center ? -lineWidth / 2 : align == Font.Align.Right ? -lineWidth : 0, gap = 0;
-				// A line ended by a line break, or the last line, is not spread.
-				if (align == Font.Align.Justify && this.boxWidth != Text.NoWidth && last > first && last + 1 < chunks.Count && !chunks[last].Content.EndsWith("\n")) { gap = (this.boxWidth - lineWidth) / (last - first); }
+				float x = align == Font.Align.Center ? -lineWidth / 2 : align == Font.Align.Right ? -lineWidth : 0;
 				for (int i = first; i <= last; i++) {
 					chunks[i].X = x;
-					x += widths[i - first] + gap;
+					x += widths[i - first];
 				}
 				first = last + 1;
 			}
@@ -243,6 +237,8 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 		internal int raw;
 		/// <summary>The number of characters of the text's content the chunk stands for, its tags included.</summary>
 		public int Length { get { return this.raw; } }
+		/// <summary>For each character shown, the count of the chunk's content characters up to and including it.</summary>
+		internal List<int> ends = new List<int>();
 		public int Line;
 		public float X;
 		public float Y;

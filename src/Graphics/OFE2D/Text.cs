@@ -493,10 +493,9 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                 if (this.chunks.Count > 0) {
                     if (index != this.Content.Length) {
                         foreach (var achunk in this.chunks) {
-                            // Walking the chunks, an index equal to a chunk's length stays in that
-                            // chunk and gives its end point instead of moving to the next chunk's
-                            // start.
-                            if (index > achunk.Length) {
+                            // Walking the chunks, an index equal to a chunk's length is the next
+                            // chunk's first character.
+                            if (index >= achunk.Length) {
                                 index -= achunk.Length;
                             } else {
                                 chunk = achunk;
@@ -509,42 +508,37 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                     }
                     if (chunk != null) {
                         y = chunk.Y;
-
+                        // The index counts tags; only the characters shown before it are measured.
+                        index = chunk.ends.FindAll(end => end <= index).Count;
                         if (index == 0) {
-                            x = 0;
+                            x = chunk.X;
                         } else {
-                            x = (this.Typeface.Width(chunk.Content.Substring(0, index)) * chunk.Scale.X);
+                            x = chunk.X + (this.Typeface.Width(chunk.Content.Substring(0, index)) * chunk.Scale.X);
                         }
                     }
                 }
 
-                // The point is captured before the alignment adjustments below, so only the Origin
-                // offset reaches the result.
-                var scaled = new Coord(x, y);
-
+                // The alignment offsets are those Draw adds: in a box, the line's anchor within
+                // BoxWidth; the block lifted by its height, half of it, or not at all (Cap).
                 switch (this.Alignment) {
                     case Font.Align.Center:
-                        x -= (this.Width / 2);
+                        if (this.Kind == Type.Box) { x += this.BoxWidth / 2; }
                         break;
                     case Font.Align.Right:
-                        x -= this.Width;
+                        if (this.Kind == Type.Box) { x += this.BoxWidth; }
                         break;
                 }
                 switch (this.VerticalAlignment) {
-                    case Font.VerticalAlign.Cap:
-                        y -= this.Typeface.Cap;
-                        break;
                     case Font.VerticalAlign.Center:
-                        y -= this.Typeface.Baseline - this.Typeface.Cap;
+                        y -= this.Height / 2;
                         break;
                     case Font.VerticalAlign.Baseline:
-                        y -= this.Typeface.Baseline;
-                        break;
                     case Font.VerticalAlign.Descent:
-                        y -= this.Typeface.Descent;
+                        y -= this.Height;
                         break;
                 }
 
+                var scaled = new Coord(x, y);
                 scaled -= this.Origin;
 
                 return scaled;
@@ -562,7 +556,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
             if (index >= 0 && index <= this.Content.Length) {
                 if (index != this.Content.Length) {
                     foreach (TextChunk chunk in this.chunks) {
-                        if (index > chunk.Length) {
+                        if (index >= chunk.Length) {
                             index -= chunk.Length;
                         } else {
                             return chunk.Line;
@@ -586,9 +580,9 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         public int FirstIndexOfLine(int line) {
             if (line < 0) {
                 return 0;
-            } else if (line < this.chunks.Count) {
+            } else if (line < this.Lines) {
                 var ix = 0;
-                for (var i = 0; i < line; i++) {
+                for (var i = 0; this.chunks[i].Line < line; i++) {
                     ix += this.chunks[i].Length;
                 }
                 return ix;
@@ -610,12 +604,12 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         public int LastIndexOfLine(int line) {
             if (line < 0) {
                 return 0;
-            } else if (line < this.chunks.Count) {
+            } else if (line < this.Lines) {
                 var ix = 0;
-                for (var i = 0; i < line + 1; i++) {
+                for (var i = 0; i < this.chunks.Count && this.chunks[i].Line <= line; i++) {
                     ix += this.chunks[i].Length;
                 }
-                // One less than the running total gives the final index of the line; for chunks of
+                // One less than the running total gives the final index of the line; for lines of
                 // lengths 4 and 6 and line 1, 4 + 6 - 1 = 9.
                 return ix - 1;
             } else {
