@@ -15,10 +15,13 @@ namespace TorvoTro.OFE
 		public string glVersionString = string.Empty;
 		public int glVersionMajor;
 		public int glVersionMinor;
+		/// <summary>True while the window is taller than it is wide.</summary>
+		bool portrait;
 
 		internal GLWindow(string title, int width, int height)
 			: base(width, height, new GraphicsMode(32, 24, 8), title)
 		{
+			portrait = height > width;
 		}
 
 		protected override void OnUpdateFrame(FrameEventArgs e)
@@ -46,6 +49,9 @@ namespace TorvoTro.OFE
 			base.OnResize(e);
 			if (Display.OnResize != null)
 				Display.OnResize(this, e);
+			// The old orientation is compared before the new one is stored.
+			if (portrait != (portrait = Height > Width) && Display.OnRotate != null)
+				Display.OnRotate(this, e);
 		}
 
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)

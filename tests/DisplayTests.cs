@@ -1,5 +1,7 @@
+using OpenTK.Graphics.OpenGL;
 using TorvoTro.OFE;
 using TorvoTro.OFE.Graphics;
+using TorvoTro.OFE.Graphics.OFE2D;
 using Xunit;
 
 namespace OFE.Tests
@@ -22,6 +24,52 @@ namespace OFE.Tests
 			Display.DisableAnisotropy();
 			Assert.False(Display.AnisotropyEnabled);
 			Assert.Equal(0, Display.AnisotropicSamples);
+		}
+
+		[Fact]
+		public void AnisotropyReachesTheTexturesDrawn()
+		{
+			Stage stage = new Stage(1f);
+			try
+			{
+				Sprite sprite = new Sprite(stage, Frame.Image("ofe-blue.png", System.Drawing.Color.Blue), 0.5f);
+				float samples;
+				Display.EnableAnisotropy(8);
+				Frame.Draw();
+				GL.BindTexture(TextureTarget.Texture2D, sprite.Texture.glTextureID);
+				GL.GetTexParameter(TextureTarget.Texture2D, (GetTextureParameter)ExtTextureFilterAnisotropic.TextureMaxAnisotropyExt, out samples);
+				Assert.Equal(8f, samples);
+				Display.DisableAnisotropy();
+				Frame.Draw();
+				GL.BindTexture(TextureTarget.Texture2D, sprite.Texture.glTextureID);
+				GL.GetTexParameter(TextureTarget.Texture2D, (GetTextureParameter)ExtTextureFilterAnisotropic.TextureMaxAnisotropyExt, out samples);
+				Assert.Equal(1f, samples);
+			}
+			finally { Display.DisableAnisotropy(); stage.Dispose(); }
+		}
+
+		[Fact]
+		public void OnRotateIsRaisedOnlyWhenTheOrientationFlips()
+		{
+			int rotations = 0;
+			Display.OnRotate = (sender, e) => rotations++;
+			try
+			{
+				Display.SetSize(640, 360);
+				Assert.True(Frame.Until(() => Core.glWindow.Width == 640 && Core.glWindow.Height == 360), Core.glWindow.Width + "x" + Core.glWindow.Height);
+				Assert.Equal(0, rotations);
+				Display.SetSize(360, 640);
+				Assert.True(Frame.Until(() => Core.glWindow.Width == 360 && Core.glWindow.Height == 640), Core.glWindow.Width + "x" + Core.glWindow.Height);
+				Assert.Equal(1, rotations);
+				Display.SetSize(320, 240);
+				Assert.True(Frame.Until(() => Core.glWindow.Width == 320 && Core.glWindow.Height == 240), Core.glWindow.Width + "x" + Core.glWindow.Height);
+				Assert.Equal(2, rotations);
+			}
+			finally
+			{
+				Display.OnRotate = null;
+				Display.SetSize(320, 240);
+			}
 		}
 
 		[Fact]

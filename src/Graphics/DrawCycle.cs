@@ -320,6 +320,7 @@ namespace TorvoTro.OFE.Graphics {
 							GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 							break;
 					}
+					GL.TexParameter(TextureTarget.Texture2D, (TextureParameterName)ExtTextureFilterAnisotropic.TextureMaxAnisotropyExt, Display.AnisotropyEnabled ? Display.AnisotropicSamples : 1);
 					Display.LogErrors();
 					switch (Texture.Repeat) {
 						case Texture.RepeatMode.Clamp:
