@@ -349,12 +349,13 @@ namespace TorvoTro.OFE.Graphics {
 		}
 
 		public static void EnableAntiAliasing() {
-			// This only sets the polygon smoothing hint. OpenGL may ignore it, and it has no
-			// effect unless polygon smoothing is enabled.
+			// This turns polygon smoothing on and asks for its best quality, a hint OpenGL may ignore.
+			GL.Enable(EnableCap.PolygonSmooth);
 			GL.Hint(HintTarget.PolygonSmoothHint, HintMode.Nicest);
 			LogErrors();
 		}
 		public static void DisableAntiAliasing() {
+			GL.Disable(EnableCap.PolygonSmooth);
 			GL.Hint(HintTarget.PolygonSmoothHint, HintMode.Fastest);
 			LogErrors();
 		}
