@@ -42,7 +42,7 @@ namespace TorvoTro.OFE.Graphics {
 				SetViewportAspect(NativeAspectRatio);
 			}
 			if (IsFullScreen) {
-				SetResolution(Resolution.X, Resolution.Y);
+				SetFullScreen(true);
 			} else {
 				fitOnScreen();
 			}
@@ -74,11 +74,11 @@ namespace TorvoTro.OFE.Graphics {
 			}
 		}
 		/// <summary>
-		/// Checks that the program is not larger than the monitor's resolution.
+		/// Checks that the window is not larger than the monitor's resolution.
 		/// </summary>
 		static void fitOnScreen() {
 			// Set sizes...
-			int w = Width, h = Height;
+			int w = ActualWidth, h = ActualHeight;
 
 			// The window is shrunk only when it passes 95% of the monitor in either axis. It is
 			// then set to 85% of the monitor width. On a 1920x1080 monitor the limit is 1824x1026,
@@ -285,14 +285,12 @@ namespace TorvoTro.OFE.Graphics {
 			} else {
 				IsFullScreen = false;
 				Core.glWindow.WindowState = OpenTK.WindowState.Normal;
+				DisplayDevice.Default.RestoreResolution();
 				fitOnScreen();
 			}
 			// Update window...
 			if (IsFullScreen) {
 				Core.glWindow.WindowState = OpenTK.WindowState.Fullscreen;
-			} else if (Core.glWindow.WindowState != OpenTK.WindowState.Normal) {
-				Core.glWindow.WindowState = OpenTK.WindowState.Normal;
-				DisplayDevice.Default.RestoreResolution();
 			}
 		}
 		/// <summary>True when vertical synchronization is enabled.</summary>
