@@ -287,6 +287,7 @@ namespace TorvoTro.OFE.Graphics {
 				Core.glWindow.WindowState = OpenTK.WindowState.Normal;
 				DisplayDevice.Default.RestoreResolution();
 				fitOnScreen();
+				CenterWindow();
 			}
 			// Update window...
 			if (IsFullScreen) {
