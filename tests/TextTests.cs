@@ -167,13 +167,13 @@ namespace OFE.Tests
 		[Fact]
 		public void EveryIndexOfTaggedTextHasAPosition()
 		{
-			Text text = Line("[color=red]ab[/color]cd", Color.White);
+			Text text = Line("[color=red]ab[/color][color=blue]cd[/color]", Color.White);
 			for (int i = 0; i <= text.Content.Length; i++)
 				text.GetCharacterPosition(i);
-			// An index inside a tag gives the next character shown: 'a', then 'c'.
+			// An index inside a tag gives the next character shown: 'a', then 'c', then the end.
 			Assert.Equal(0, text.GetCharacterPosition(5).X);
 			Assert.Equal(font.Width("ab"), text.GetCharacterPosition(15).X);
-			Assert.Equal(font.Width("abcd"), text.GetCharacterPosition(23).X);
+			Assert.Equal(text.GetCharacterPosition(text.Content.Length).X, text.GetCharacterPosition(38).X);
 		}
 
 		[Fact]

@@ -163,10 +163,9 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 					i++;
 				}
 			}
-			// Tags at the very end count with the last character (or alone, with no characters).
-			if (pending > 0) {
-				if (pieces.Count > 0) { pieces[pieces.Count - 1].Raw += pending; } else { pieces.Add(new Piece { IsBeat = true, Raw = pending }); }
-			}
+			// Tags at the very end count as a pause of no length after the last character, so an
+			// index inside them stands past it.
+			if (pending > 0) { pieces.Add(new Piece { IsBeat = true, Raw = pending }); }
 			return pieces;
 		}
 
