@@ -146,7 +146,7 @@ namespace TorvoTro.OFE
 
             /// <summary>
             /// Takes a string like 'A15' and converts it to a long integer from hexidecimal. Designed for interpretting hex values.
-            /// Please note, this automatically chops off two hex values, not one, in order to
+            /// Please note, this automatically chops off a leading '#' or '0x', in order to
             /// handle color data.
             /// </summary>
             public static long ConvertHexStringToInt(string hex)
@@ -161,7 +161,7 @@ namespace TorvoTro.OFE
                 // Only one leading '#' is removed.
                 if (hex[0] == '#')
                     hex = hex.Remove(0, 1);
-                else if (hex.Length >= 2 && hex[0] == '0' && hex[1] == '1')
+                else if (hex.Length >= 2 && hex[0] == '0' && hex[1] == 'x')
                     hex = hex.Remove(0, 2);
 
                 int num = 0;
@@ -183,7 +183,7 @@ namespace TorvoTro.OFE
 
             /// <summary>
             /// Takes a string like 'A15' and converts it to a long integer from hexidecimal. Designed for interpretting hex values.
-            /// Please note, this automatically chops off two hex values, not one, in order to
+            /// Please note, this automatically chops off a leading '#' or '0x', in order to
             /// handle color data.
             /// </summary>
             public static long ConvertHexStringToLong(string hex)
@@ -196,7 +196,7 @@ namespace TorvoTro.OFE
 
                 if (hex[0] == '#')
                     hex = hex.Remove(0, 1);
-                else if (hex.Length >= 2 && hex[0] == '0' && hex[1] == '1')
+                else if (hex.Length >= 2 && hex[0] == '0' && hex[1] == 'x')
                     hex = hex.Remove(0, 2);
 
                 long num = 0;

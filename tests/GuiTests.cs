@@ -121,8 +121,8 @@ namespace OFE.Tests
 			{
 				Widget.Focus = low;
 				Frame.Update();
-				// The right edge keeps Padding twice over, as the code has it.
-				Assert.Equal(safe.Right - 90f - 10f, low.X);
+				// The box's right edge (90 wide, its padding included) meets the safe area's.
+				Assert.Equal(safe.Right - 90f, low.X);
 				Assert.Equal(safe.Bottom - 50f, low.Y);
 
 				Widget.Focus = high;

@@ -40,6 +40,8 @@ namespace OFE.Tests
 		public void HexConversionsReadPrefixesAndRefuseTheRest()
 		{
 			Assert.Equal(255L, Mather.ConvertHexStringToInt("#FF"));
+			Assert.Equal(31L, Mather.ConvertHexStringToInt("0x1f"));
+			Assert.Equal(511L, Mather.ConvertHexStringToLong("01ff"));
 			Assert.Equal(-1L, Mather.ConvertHexStringToInt("ffffffff"));
 			Assert.Equal(4294967295L, Mather.ConvertHexStringToLong(" ffffffff "));
 			Assert.Equal(0L, Mather.ConvertHexStringToInt("   "));

@@ -63,6 +63,10 @@ namespace OFE.Tests
 				Xdo("click 5");
 				Frame.Update();
 				Assert.True(mouse.ScrolledDown);
+				// Off the window the next update reports no scroll.
+				mouse.AbsolutePosition = new CoordInt(-5, -5);
+				Frame.Update();
+				Assert.False(mouse.ScrolledDown);
 			}
 			finally { reset(mouse); }
 		}

@@ -27,15 +27,16 @@ namespace OFE.Tests
 				Assert.Null(new Ray(new Vector(5, 3, 0), new Vector(-1, 0, 0)).Intersects(cube));
 				Near(new Vector(0, 0, -1), new Ray(new Vector(0, 0, 5), new Vector(0, 0, -1)).Intersects(new Plane(Vector.Up, 1)));
 
-				// The +X face is drawn left of the centre, the -Y face right of it (told apart by
-				// Model.Draw's shading, light along (1, 2, 3)): the pointer over each picks that face.
+				// Seen from (5, -6, 4), Z up, the +X face is drawn right of the centre, the -Y face
+				// left of it (told apart by Model.Draw's shading, light along (1, 2, 3)): the
+				// pointer over each picks that face.
 				Frame.Draw();
 				float x = 0.3f + 0.7f / (float)System.Math.Sqrt(14), y = 0.3f + 1.4f / (float)System.Math.Sqrt(14);
-				Assert.True(Frame.Near(new Color(x, x, x), Frame.Pixel(135, 135)));
-				Assert.True(Frame.Near(new Color(y, y, y), Frame.Pixel(185, 135)));
-				Mouse.Default.AbsolutePosition = new CoordInt(135, 135);
-				Assert.Equal(1, scene.MouseRay().Intersects(cube).Value.X, 3);
+				Assert.True(Frame.Near(new Color(x, x, x), Frame.Pixel(185, 135)));
+				Assert.True(Frame.Near(new Color(y, y, y), Frame.Pixel(135, 135)));
 				Mouse.Default.AbsolutePosition = new CoordInt(185, 135);
+				Assert.Equal(1, scene.MouseRay().Intersects(cube).Value.X, 3);
+				Mouse.Default.AbsolutePosition = new CoordInt(135, 135);
 				Assert.Equal(-1, scene.MouseRay().Intersects(cube).Value.Y, 3);
 
 				Mouse.Default.AbsolutePosition = new CoordInt(40, 40);
@@ -63,6 +64,7 @@ namespace OFE.Tests
 				Near(new Vector(0.2f, 0, 9), new Ray(new Vector(0.2f, 0, 0), new Vector(0, 0, 1)).Intersects(cube));
 				Model missing = new Model(scene, true, SceneTests.Write("cube", SceneTests.Cube) + "-none");
 				Assert.Null(new Ray(new Vector(5, 0, 0), new Vector(-1, 0, 0)).Intersects(missing));
+				Assert.Null(new Ray(new Vector(5, 0, 0), new Vector(-1, 0, 0)).Intersects(new Model(scene)));
 			}
 			finally { scene.Dispose(); }
 		}

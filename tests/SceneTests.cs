@@ -61,6 +61,7 @@ namespace OFE.Tests
 			ModelSource source = new ModelSource(file);
 
 			Assert.False(source.BadFile);
+			Assert.Single(new ModelSource(file + ".x").Meshes);
 			Assert.Equal(new[] { "Body", "Arm" }, source.Bones.ConvertAll(b => b.Name));
 			Mesh mesh = Assert.Single(source.Meshes);
 			Assert.Same(source.Bones[1], mesh.ParentBone);

@@ -56,8 +56,16 @@ namespace OFE.Tests
 				front.Priority = 6f;
 				Frame.Draw();
 				Assert.True(Frame.Near(Color.Red, Frame.Pixel(95, 95)));
+				// A stage may leave the stages while they update.
+				new Leaving();
+				Frame.Update();
 			}
 			finally { back.Dispose(); front.Dispose(); }
+		}
+
+		class Leaving : Stage
+		{
+			protected override void Update() { base.Update(); Dispose(); }
 		}
 
 		[Fact]
@@ -187,7 +195,8 @@ namespace OFE.Tests
 		public void FadeOutCoversTheScreenThenFadeInUncoversIt()
 		{
 			int outs = 0, ins = 0;
-			Fade.OnFadeOut += (s, e) => outs++;
+			// A listener may wait for the next fade-out.
+			Fade.OnFadeOut += (s, e) => { outs++; Fade.OnFadeOut += (s2, e2) => outs++; };
 			Fade.Out(Color.White, 0.5f);
 			Frame.Update(Core.SetLPS / 4);
 			Frame.Draw();
@@ -209,6 +218,9 @@ namespace OFE.Tests
 			Assert.True(Frame.Near(Color.Black, Frame.Pixel(160, 120)));
 			Assert.Equal(1, ins);
 			Assert.False(Fade.IsActive);
+			Fade.Out(Color.Black, 0.1f);
+			Frame.Update(Core.SetLPS / 2);
+			Assert.Equal(2, outs);
 		}
 	}
 }

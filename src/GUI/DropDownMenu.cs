@@ -68,8 +68,8 @@ namespace TorvoTro.OFE.GUI
 				item.Alignment = this.Alignment;
 				item.VerticalAlignment = VerticalAlign.Cap;
 			}
-			setArea();
 			setBox();
+			setArea();
 		}
 
 		/// <summary>Takes the items off the menu and disposes them, as the menu's own Dispose does.</summary>
@@ -77,12 +77,13 @@ namespace TorvoTro.OFE.GUI
 		{
 			foreach (MenuItem item in items)
 			{
+				item.OnClick -= this.onClick;
 				item.Dispose();
 				menuItems.Remove(item);
 			}
 
-			setArea();
 			setBox();
+			setArea();
 		}
 
 		public float WidestMenuItem
@@ -206,8 +207,9 @@ namespace TorvoTro.OFE.GUI
 			if (Y - Origin.Y < Stage.TitleSafe.Top)
 				Y = Stage.TitleSafe.Top + Origin.Y;
 
-			if (X - Origin.X + Width + Padding * 2f > Stage.TitleSafe.Right)
-				X = Stage.TitleSafe.Right - (Width - Origin.X) - Padding * 2f;
+			// Width holds the padding on both sides already (setBox).
+			if (X - Origin.X + Width > Stage.TitleSafe.Right)
+				X = Stage.TitleSafe.Right - (Width - Origin.X);
 			// Left is checked after right, so a menu wider than the safe area stays pinned to the
 			// left edge.
 			if (X - Origin.X < Stage.TitleSafe.Left)

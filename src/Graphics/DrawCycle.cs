@@ -88,11 +88,13 @@ namespace TorvoTro.OFE.Graphics {
 					ActiveShader = shader;
 					ActiveShader.AssignValues();
 				}
-				// A GL error raised while binding or assigning values marks the shader HasErrors.
-				// The next SetShader with it then falls back to program 0.
+				// A GL error raised while binding or assigning values marks the shader HasErrors
+				// and falls back to program 0, as every later SetShader with it does.
 				if (ActiveShader != null && Display.LogErrors()) {
 					Debug.LogFailure("There was an error with one of the shaders programs! OFE has disabed that shader program.");
 					ActiveShader.HasErrors = true;
+					GL.UseProgram(0);
+					ActiveShader = null;
 				}
 			}
 		}
@@ -217,9 +219,9 @@ namespace TorvoTro.OFE.Graphics {
 			GL.MatrixMode(MatrixMode.Projection);
 			GL.LoadMatrix(projection.ToArray());
 			// Before the perspective, GL's eye space is turned back into view space: its Y and Z
-			// swapped back, and X mirrored, so that view-space +X is drawn toward the left edge as
+			// swapped back, so that view-space +X is drawn toward the right edge as
 			// Camera3D.Unproject takes it.
-			GL.MultMatrix(new float[] { -1, 0, 0, 0, 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 1 });
+			GL.MultMatrix(new float[] { 1, 0, 0, 0, 0, 0, 1, 0, 0, 1, 0, 0, 0, 0, 0, 1 });
 			GL.Viewport(0, 0, Core.glWindow.ClientRectangle.Width, Core.glWindow.ClientRectangle.Height);
 			GL.Enable(EnableCap.DepthTest);
 			GL.MatrixMode(MatrixMode.Modelview);

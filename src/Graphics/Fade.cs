@@ -95,20 +95,23 @@ namespace TorvoTro.OFE.Graphics {
 			} else {
 				IsActive = true;
 			}
-			// Listeners fire when fader reaches -1 or 1, one tick before it reaches zero. They are
-			// then removed, so each subscription fires only once.
+			// Listeners fire when fader reaches -1 or 1, one tick before it reaches zero. Those that
+			// fired are then removed, so each subscription fires only once, and one made by a
+			// listener waits for the next fade.
 			if (Mather.Approx(fader, -1)) {
 				outIsDone = true;
 				if (OnFadeOut != null) {
+					Delegate[] fired = OnFadeOut.GetInvocationList();
 					OnFadeOut(null, EventArgs.Empty);
-					foreach (var e in OnFadeOut.GetInvocationList()) {
+					foreach (var e in fired) {
 						OnFadeOut -= (EventHandler)e;
 					}
 				}
 			} else if (Mather.Approx(fader, 1)) {
 				if (OnFadeIn != null) {
+					Delegate[] fired = OnFadeIn.GetInvocationList();
 					OnFadeIn(null, EventArgs.Empty);
-					foreach (var e in OnFadeIn.GetInvocationList()) {
+					foreach (var e in fired) {
 						OnFadeIn -= (EventHandler)e;
 					}
 				}

@@ -87,9 +87,8 @@ namespace TorvoTro.OFE.Graphics
 
         internal static void DrawAll()
         {
-            // Setting Priority or disposing a group inside Draw changes this list and makes the
-            // enumeration throw.
-            foreach (GraphicGroup group in all)
+            // A copy is walked, so a group may set its Priority or dispose itself inside Draw.
+            foreach (GraphicGroup group in all.ToArray())
             {
                 group.Draw();
             }
@@ -101,7 +100,7 @@ namespace TorvoTro.OFE.Graphics
 
         internal static void UpdateAll()
         {
-            foreach (GraphicGroup group in all)
+            foreach (GraphicGroup group in all.ToArray())
             {
                 group.Update();
             }

@@ -250,9 +250,11 @@ namespace TorvoTro.OFE.Input
                 if (IsOnScreen)
                 {
                     // Scroll is the wheel change since the last Update, e.g. totals 7 then 9 give
-                    // 2. While off screen it keeps whatever value it last had.
+                    // 2. While off screen it is 0.
                     Scroll = Core.glWindow.Mouse.Wheel - scrollWheelLastFrame;
                 }
+                else
+                    Scroll = 0;
 
                 // The stored total moves forward even while the pointer is off screen. Wheel turns
                 // made off screen are therefore never reported once the pointer returns.

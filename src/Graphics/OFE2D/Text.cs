@@ -200,11 +200,11 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <param name="text">The String to be displayed by the object.</param>
         /// <seealso cref="Content"/>
         public void Set(string text) {
+            // Null is stored as an empty string, so Content is never null after a call to Set.
+            if (text == null) { text = string.Empty; }
             // An unchanged string is ignored, so the layout and the reveal progress are only reset
             // when the content really changes.
             if (text != this.Content) {
-                // Null is stored as an empty string, so Content is never null after a call to Set.
-                if (text == null) { text = string.Empty; }
                 this.content = text;
                 // A change of content means splitting into lines and aligning again, then
                 // recounting the scroll length and restarting the reveal, in that order, since
@@ -1113,11 +1113,11 @@ public float Far = 10000f;
             // and Far 10000 places the point 4999.5 units along the view direction, with Near
             // never added back.
             depth *= this.Far - this.Near;
-            // The horizontal offset runs from 1 at the left edge through 0 at screen centre to -1
+            // The horizontal offset runs from -1 at the left edge through 0 at screen centre to 1
             // at the right edge, multiplied by the aspect ratio and the tangent of half the field
-            // of view; for example, on an 800-wide display a coordinate X of 200 gives 1 - 200/400
-            // = 0.5. FieldOfView is in degrees and Mather.Tan takes revolutions.
-            var width = Mather.Tan(Mather.DegreesToRevolutions(this.FieldOfView * 0.5F)) * ((1F - (coordinate.X / (Display.Width / 2))) * Display.AspectRatio);
+            // of view; for example, on an 800-wide display a coordinate X of 200 gives 200/400 - 1
+            // = -0.5. FieldOfView is in degrees and Mather.Tan takes revolutions.
+            var width = Mather.Tan(Mather.DegreesToRevolutions(this.FieldOfView * 0.5F)) * (((coordinate.X / (Display.Width / 2)) - 1F) * Display.AspectRatio);
             // The vertical offset follows the same rule against half the display height, giving 1
             // at the top edge and -1 at the bottom.
             var height = Mather.Tan(Mather.DegreesToRevolutions(this.FieldOfView * 0.5F)) * (1F - (coordinate.Y / (Display.Height / 2)));

@@ -183,7 +183,8 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 
 		// finds a valid model file path
 		// when given a file name without extension the
-		// path is searched using the ValidExtensions list
+		// path is searched using the ValidExtensions list;
+		// a name that ends in one of them is taken as it is
 		// returns null if not found
 		private string getFileExtension(string fileName)
 		{
@@ -192,6 +193,8 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			{
 				if (File.Exists(fileName + ext))
 					return fileName + ext;
+				if (Path.GetExtension(fileName) == ext && File.Exists(fileName))
+					return fileName;
 			}
 			return null;
 		}

@@ -25,8 +25,8 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 
 		public Vector? Intersects(Model model)
 		{
-			// model.Source must not be null, or this throws before returning.
-			if (model == null || model.Source.BadFile || model.Source.Meshes.Count < 1) //model source is broken
+			// A model without a source, as one made without a file name, has nothing to hit.
+			if (model == null || model.Source == null || model.Source.BadFile || model.Source.Meshes.Count < 1) //model source is broken
 				return null;
 			Vector returnVal = new Vector();
 			bool collisionHappened = false;
