@@ -12,7 +12,7 @@ namespace TorvoTro.OFE
             /// <summary>
             /// The smallest real number greater than zero, great for inferring floating point zero.
             /// </summary>
-            public const float Epsilon = 1.401298E-45f;
+            public const float Epsilon = float.Epsilon;
 
             /// <summary>3.1415927.</summary>
             public const float Pi = 3.1415927f;

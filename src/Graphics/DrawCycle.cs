@@ -107,7 +107,7 @@ namespace TorvoTro.OFE.Graphics {
 			// Flushes only on a triangle boundary when fewer than three slots remain, so a
 			// triangle never splits across two batches. With BufferSize 1024, the flush happens at
 			// position 1023, so each batch holds at most 341 triangles.
-			if (position % 3 == 0 && position + 3 >= verts.Length) {
+			if (position % VertsPerPoly == 0 && position + VertsPerPoly >= verts.Length) {
 				send();
 			}
 			verts[position].CopyFrom(vertex);
@@ -259,7 +259,7 @@ namespace TorvoTro.OFE.Graphics {
 			Core.lastUpdate = DateTime.Now;
 			// 10,000,000 ticks of 100 ns each is one second, so fps holds the number of frames
 			// counted in the last full second.
-			if (Core.fpsTimer >= 10000000L) {
+			if (Core.fpsTimer >= TimeSpan.TicksPerSecond) {
 				Core.fpsTimer = TimeSpan.Zero.Ticks;
 				Core.fps = Core.fpsCounter;
 				Core.fpsCounter = 0;
@@ -300,7 +300,6 @@ namespace TorvoTro.OFE.Graphics {
 			}
 			// An empty buffer issues no GL calls and does not count as a draw call.
 			if (position == 0) return;
-			int tris = position / 3;
 			GL.LoadIdentity();
 			GL.Translate(0f, 0f, 0f);
 			Display.LogErrors();

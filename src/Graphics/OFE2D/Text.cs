@@ -8,12 +8,12 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <summary>
         /// The value of <see cref="Width"/> that indicates the text's width should not affect its alignment.
         /// </summary>
-        public const float NoWidth = 3.4028235E+38f;
+        public const float NoWidth = float.MaxValue;
 
         /// <summary>
         /// The value of <see cref="ScrollSpeed"/> set by default to indicate the text should not scroll.
         /// </summary>
-        public const int NoScroll = -2147483648;
+        public const int NoScroll = int.MinValue;
 
         /// <summary>
         /// Indicates the type of Text, either a string of Text being shown in one straight line (<see cref="Kind"/> = <see cref="Type.Line"/>) or a block of Text with automatically generated line breaks (<see cref="Kind"/> = <see cref="Type.Box"/>).
@@ -92,7 +92,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <param name="z">The object`s <see cref="Graphic.Z">Z depth value</see> when drawn.</param>
         /// <param name="x">The X coordinate where the graphic will be drawn.</param>
         /// <param name="y">The Y coordinate where the graphic will be drawn.</param>
-            public Text(Stage stage, string content, Font typeface, Font.Align alignment, Color fill, float z, float x, float y) : this(stage, content, typeface, alignment, Font.VerticalAlign.Center, -2147483648, fill, z, x, y, NoWidth) { }
+            public Text(Stage stage, string content, Font typeface, Font.Align alignment, Color fill, float z, float x, float y) : this(stage, content, typeface, alignment, Font.VerticalAlign.Center, NoScroll, fill, z, x, y, NoWidth) { }
         /// <summary>
         /// Draws a new <see cref="Text" /> object to be displayed on the supplied <see cref="Stage" />, using the supplied <see cref="Font" />, with the specified contents, horizontal and vertical alignments, color, depth (<see cref="Graphic.Z">Z</see>), and <see cref="Kind" />.
         /// </summary>
@@ -105,7 +105,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <param name="z">The object`s <see cref="Graphic.Z">Z depth value</see> when drawn.</param>
         /// <param name="x">The X coordinate where the graphic will be drawn.</param>
         /// <param name="y">The Y coordinate where the graphic will be drawn.</param>
-            public Text(Stage stage, string content, Font typeface, Font.Align alignment, Font.VerticalAlign verticalAlignment, Color fill, float z, float x, float y) : this(stage, content, typeface, alignment, verticalAlignment, -2147483648, fill, z, x, y, NoWidth) { }
+            public Text(Stage stage, string content, Font typeface, Font.Align alignment, Font.VerticalAlign verticalAlignment, Color fill, float z, float x, float y) : this(stage, content, typeface, alignment, verticalAlignment, NoScroll, fill, z, x, y, NoWidth) { }
         /// <summary>
         /// Draws a new <see cref="Text" /> object to be displayed on the supplied <see cref="Stage" />, using the supplied <see cref="Font" />, with the specified contents, horizontal alignment, beats per second, color, depth (<see cref="Graphic.Z">Z</see>), and <see cref="Kind" />.
         /// </summary>
@@ -283,7 +283,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
             }
         }
 
-        private int scrollSpeed = -2147483648;
+        private int scrollSpeed = NoScroll;
 
         /// <summary>
         /// Sets the speed, in characters per second, of the object`s scroll from its default state (drawing no text, initially, sequentially to the end).
