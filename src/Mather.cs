@@ -85,32 +85,32 @@ namespace TorvoTro.OFE
         #region Trigonometry
             /// <summary>Returns the angle, in revolutions, of an arccosine.</summary>
             /// <param name="value">A number between one and negative one.</param>
-            public static float Acos(float value) { return Mather.RadiansToRevolutions((float)System.Math.Acos((double)value)); }
+            public static float Acos(float value) { return Mather.RadiansToRevolutions((float)System.Math.Acos(value)); }
 
             /// <summary>Returns the angle, in revolutions, of an arcsine.</summary>
             /// <param name="value">A number between one and negative one.</param>
-            public static float Asin(float value) { return Mather.RadiansToRevolutions((float)System.Math.Asin((double)value)); }
+            public static float Asin(float value) { return Mather.RadiansToRevolutions((float)System.Math.Asin(value)); }
 
             /// <summary>Returns the angle, in revolutions, of an arctangent.</summary>
             /// <param name="value">Any number.</param>
-            public static float Atan(float value) { return Mather.RadiansToRevolutions((float)System.Math.Atan((double)value)); }
+            public static float Atan(float value) { return Mather.RadiansToRevolutions((float)System.Math.Atan(value)); }
 
             /// <summary>Returns the angle, in revolutions, of an arctangent of the specified coordinate.</summary>
             /// <param name="value1">Y-coordinate.</param>
             /// <param name="value2">X-coordinate</param>
-            public static float Atan2(float value1, float value2) { return Mather.RadiansToRevolutions((float)System.Math.Atan2((double)value1, (double)value2)); }
+            public static float Atan2(float value1, float value2) { return Mather.RadiansToRevolutions((float)System.Math.Atan2(value1, value2)); }
 
             /// <summary>Returns the cosine of an angle, measured in revolutions.</summary>
             /// <param name="angle">An angle, measured in revolutions.</param>
-            public static float Cos(float angle) { return (float)System.Math.Cos((double)Mather.RevolutionsToRadians(angle)); }
+            public static float Cos(float angle) { return (float)System.Math.Cos(Mather.RevolutionsToRadians(angle)); }
 
             /// <summary>Returns the sine of an angle, measured in revolutions.</summary>
             /// <param name="angle">An angle, measured in revolutions.</param>
-            public static float Sin(float angle) { return (float)System.Math.Sin((double)Mather.RevolutionsToRadians(angle)); }
+            public static float Sin(float angle) { return (float)System.Math.Sin(Mather.RevolutionsToRadians(angle)); }
 
             /// <summary>Returns the tangent of an angle, measured in revolutions.</summary>
             /// <param name="angle">An angle, measured in revolutions.</param>
-            public static float Tan(float angle) { return (float)System.Math.Tan((double)Mather.RevolutionsToRadians(angle)); }
+            public static float Tan(float angle) { return (float)System.Math.Tan(Mather.RevolutionsToRadians(angle)); }
         #endregion
 
         #region Other Methods

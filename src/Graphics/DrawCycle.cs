@@ -350,15 +350,15 @@ namespace TorvoTro.OFE.Graphics {
 				}
 				if (Mode2d) {
 					GL.Translate(view.GetTranslation().X, view.GetTranslation().Y, view.GetTranslation().Z);
-					GL.Rotate((double)view.GetRotation().Z, OpenTK.Vector3d.UnitZ);
+					GL.Rotate(view.GetRotation().Z, OpenTK.Vector3d.UnitZ);
 					GL.Scale(view.GetScale().X, view.GetScale().Y, view.GetScale().Z);
 				} else {
 					// In 3D, Y and Z are swapped here and in the vertex calls below, so engine Y
 					// maps to GL Z.
 					GL.Translate(view.GetTranslation().X, view.GetTranslation().Z, view.GetTranslation().Y);
-					GL.Rotate((double)view.GetRotation().X, OpenTK.Vector3d.UnitX);
-					GL.Rotate((double)view.GetRotation().Y, OpenTK.Vector3d.UnitZ);
-					GL.Rotate((double)view.GetRotation().Z, OpenTK.Vector3d.UnitY);
+					GL.Rotate(view.GetRotation().X, OpenTK.Vector3d.UnitX);
+					GL.Rotate(view.GetRotation().Y, OpenTK.Vector3d.UnitZ);
+					GL.Rotate(view.GetRotation().Z, OpenTK.Vector3d.UnitY);
 					GL.Scale(view.GetScale().X, view.GetScale().Y, view.GetScale().Z);
 				}
 				Display.LogErrors();

@@ -53,8 +53,8 @@ namespace TorvoTro.OFE.Graphics {
 			Fade.color = color;
 			// fader counts update ticks: at SetLPS 60, a 1.5 second fade gives 90 ticks. Zero
 			// seconds gives 0, and the next Update disposes the curtain.
-			fader = (int)Math.Floor(seconds * (float)Core.SetLPS);
-			fadeFrom = (int)Math.Floor(seconds * (float)Core.SetLPS);
+			fader = (int)Math.Floor(seconds * Core.SetLPS);
+			fadeFrom = (int)Math.Floor(seconds * Core.SetLPS);
 			outIsDone = false;
 			resetCurtain();
 			createCurtain(color);
@@ -78,8 +78,8 @@ namespace TorvoTro.OFE.Graphics {
 			Fade.color = color;
 			// Fade-out stores negative counts, so fadeFrom is negative too and the opacity formula
 			// below relies on that sign.
-			fader = (int)Math.Floor(seconds * (float)Core.SetLPS) * -1;
-			fadeFrom = (int)Math.Floor(seconds * (float)Core.SetLPS) * -1;
+			fader = (int)Math.Floor(seconds * Core.SetLPS) * -1;
+			fadeFrom = (int)Math.Floor(seconds * Core.SetLPS) * -1;
 			outIsDone = false;
 			resetCurtain();
 			createCurtain(color);
@@ -124,7 +124,7 @@ namespace TorvoTro.OFE.Graphics {
 			if (fader > 0) {
 				// Fade-in opacity falls from about 1 toward 0: with fadeFrom 90 and fader 89, the
 				// value is 88/90.
-				curtain.Opacity = ((float)fader - 1) / (float)fadeFrom;
+				curtain.Opacity = ((float)fader - 1) / fadeFrom;
 			} else if (Mather.Approx(fader, -1)) {
 				// The last fade-out tick holds full cover so the screen stays covered until the
 				// curtain is removed.
@@ -132,7 +132,7 @@ namespace TorvoTro.OFE.Graphics {
 			} else if (fader < 0) {
 				// Because fadeFrom is negative, this is 1 minus |fader|/|fadeFrom|: -89 of -90
 				// gives about 0.011, rising toward 1.
-				curtain.Opacity = (float)(fader * -1) /(float)fadeFrom + 1;
+				curtain.Opacity = (float)(fader * -1) / fadeFrom + 1;
 			}
 		}
 		static void createCurtain(Color color) {

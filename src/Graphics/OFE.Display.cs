@@ -91,7 +91,7 @@ namespace TorvoTro.OFE.Graphics {
 				if (AspectRatioIsLocked)
 					h = (int)(w / LockedAspectRatio);
 				else
-					h = (int)(w * 1f / NativeAspectRatio);
+					h = (int)(w / NativeAspectRatio);
 				SetSize(w, h);
 			}
 		}
@@ -107,7 +107,7 @@ namespace TorvoTro.OFE.Graphics {
 			get {
 				// This gives the game size per window pixel. A 1280-wide game in a 640-wide window
 				// gives an X scale of 2. A window with zero size makes this divide by zero.
-				return new Coord((float)Width / (float)ActualWidth, (float)Height / (float)ActualHeight);
+				return new Coord((float)Width / ActualWidth, (float)Height / ActualHeight);
 			}
 		}
 		/// <summary>The width of the actual game.</summary>
@@ -133,7 +133,7 @@ namespace TorvoTro.OFE.Graphics {
 		/// <summary>The aspect ratio (Width / Height) of the current window.</summary>
 		public static float AspectRatio {
 			get {
-				return (float)ActualWidth / (float)ActualHeight;
+				return (float)ActualWidth / ActualHeight;
 			}
 		}
 		/// <summary>When true, the aspect ratio's width and height will always be changed in proportion to one another.</summary>
@@ -178,9 +178,8 @@ namespace TorvoTro.OFE.Graphics {
 		}
 		/// <summary>The center of the screen.</summary>
 		public static Coord Center {
-			// The halving is integer division done before the cast, so a width of 801 gives 400,
-			// not 400.5.
-			get { return new Coord((float)(Width / 2), (float)(Height / 2)); }
+			// The halving is integer division, so a width of 801 gives 400, not 400.5.
+			get { return new Coord(Width / 2, Height / 2); }
 		}
 		/// <summary>
 		/// The Title-Safe percentage represents 
@@ -202,7 +201,7 @@ namespace TorvoTro.OFE.Graphics {
 		}
 		/// <summary>The native aspect ratio of the current monitor.</summary>
 		public static float NativeAspectRatio {
-			get { return (float)DisplayDevice.Default.Width / (float)DisplayDevice.Default.Height; }
+			get { return (float)DisplayDevice.Default.Width / DisplayDevice.Default.Height; }
 		}
 		/// <summary>Returns true if the given area has components which are on the display.</summary>
 		public static bool IsOnScreen(float X1, float Y1, float X2, float Y2) {
@@ -218,9 +217,9 @@ namespace TorvoTro.OFE.Graphics {
 				return;
 			if (AspectRatioIsLocked && !IsFullScreen) {
 				if (width > height) {
-					height = Mather.Round((float)width / LockedAspectRatio);
+					height = Mather.Round(width / LockedAspectRatio);
 				} else {
-					width = Mather.Round((float)height * LockedAspectRatio);
+					width = Mather.Round(height * LockedAspectRatio);
 				}
 			}
 			// Both sides at once: the window reports a new size only when X answers, so setting
@@ -236,9 +235,9 @@ namespace TorvoTro.OFE.Graphics {
 			if (AspectRatioIsLocked && !IsFullScreen) {
 				// Always resize in proportion to the locked ratio...
 				if (width > height) {
-					height = Mather.Round((float)width / LockedAspectRatio);
+					height = Mather.Round(width / LockedAspectRatio);
 				} else {
-					width = Mather.Round((float)height * LockedAspectRatio);
+					width = Mather.Round(height * LockedAspectRatio);
 				}
 			}
 			// Both sides at once: the window reports a new size only when X answers, so setting

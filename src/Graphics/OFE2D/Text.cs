@@ -59,7 +59,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <param name="stage">The stage to display the object on.</param>
         /// <param name="content">The Contents the object will display.</param>
         /// <param name="typeface">The Font the object will be drawn with.</param>
-            public Text(Stage stage, string content, Font typeface) : this(stage, content, typeface, TorvoTro.OFE.Graphics.OFE2D.Font.Align.Center, Color.White, 0) { }
+            public Text(Stage stage, string content, Font typeface) : this(stage, content, typeface, Font.Align.Center, Color.White, 0) { }
         /// <summary>
         /// Draws a new <see cref="Text"/> object to be displayed on the supplied <see cref="Stage"/>, using the supplied <see cref="Font"/>, with the specified contents, alignment, color, depth (<see cref="Graphic.Z">Z</see>), and <see cref="Kind"/>.
         /// </summary>

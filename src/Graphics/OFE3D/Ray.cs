@@ -48,7 +48,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 									Matrix.CreateTranslation(model.AbsolutePosition.X, model.AbsolutePosition.Y, model.AbsolutePosition.Z);
 				for (int i = 0; i < vertices.Length; i++)
 				{
-					vertices[i] = TorvoTro.OFE.Graphics.Vector.Transform(vertices[i], world);
+					vertices[i] = Vector.Transform(vertices[i], world);
 				}
 
 				foreach (Poly polygon in mesh.Polygons)
@@ -135,7 +135,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			float? num = IntersectDistance(plane);
 			if (!num.HasValue)
 			{
-				return null; ;
+				return null;
 			}
 			Vector vector = new Vector()
 			{
@@ -149,13 +149,13 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 		public float? IntersectDistance(Plane plane)
 		{
 			// A ray parallel to the plane has no single hit.
-			if (TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Direction) == 0f)
+			if (Vector.Dot(plane.Normal, this.Direction) == 0f)
 			{
 				return null;
 			}
 			// The result is a multiple of Direction and can be negative, meaning a hit behind the
 			// source. The plane holds the points p with Dot(Normal, p) + Distance = 0.
-			return new float?((-(TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Source) + plane.Distance) / TorvoTro.OFE.Graphics.Vector.Dot(plane.Normal, this.Direction)));
+			return -(Vector.Dot(plane.Normal, this.Source) + plane.Distance) / Vector.Dot(plane.Normal, this.Direction);
 		}
 	}
 }
