@@ -273,9 +273,7 @@ namespace TorvoTro.OFE
                 // Lerp(10, 20, 0.25) gives 12.5.
                 time = Mather.Clamp(time, 0, 1);
 
-                float value = to - from;
-                float lerpValue = value * time;
-                return from + lerpValue;
+                return from + (to - from) * time;
             }
 
             /// <summary>

@@ -98,9 +98,7 @@ namespace TorvoTro.OFE.Graphics {
 		/// <summary>The resolution of the monitor.</summary>
 		public static CoordInt Resolution {
 			get {
-				int x = DisplayDevice.Default.Width;
-				int y = DisplayDevice.Default.Height;
-				return new CoordInt(x, y);
+				return new CoordInt(DisplayDevice.Default.Width, DisplayDevice.Default.Height);
 			}
 		}
 		public static Coord Scale {

@@ -343,9 +343,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
 
         private LineSplitter lineSplitter;
 
-        private System.Collections.Generic.List<TextChunk> chunkList;
-
-        private System.Collections.Generic.List<TextChunk> chunks {get => chunkList; set => chunkList = value;}
+        private System.Collections.Generic.List<TextChunk> chunks;
 
         #region Methods
 
@@ -400,12 +398,10 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
             // The reveal budget is a running count of characters and beat pauses still allowed to
             // show, taken once and handed on from chunk to chunk.
             int scroll = this.scrolledTo;
-            TextChunk chunk;
             float boxMod;
             switch (this.Kind) {
                 case Type.Line:
-                    foreach (TextChunk tchunk in this.chunks) {
-                        chunk = tchunk;
+                    foreach (TextChunk chunk in this.chunks) {
                         // Without scrolling, every chunk is given NoScroll so it draws in full,
                         // however much an earlier subtraction would have lowered the budget.
                         if (this.ScrollSpeed == NoScroll) { scroll = NoScroll; }
@@ -435,8 +431,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                             boxMod += this.BoxWidth;
                             break;
                     }
-                    foreach (TextChunk tchunk in this.chunks) {
-                        chunk = tchunk;
+                    foreach (TextChunk chunk in this.chunks) {
                         if (this.ScrollSpeed == NoScroll) { scroll = NoScroll; }
                         if (chunk.Color == Color.None) { fill = this.Fill; } else { fill = chunk.Color; }
                         fill.A *= this.Opacity;
@@ -538,10 +533,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
                         break;
                 }
 
-                var scaled = new Coord(x, y);
-                scaled -= this.Origin;
-
-                return scaled;
+                return new Coord(x, y) - this.Origin;
 
             } else {
                 throw new System.IndexOutOfRangeException();
@@ -1105,8 +1097,7 @@ public float Far = 10000f;
         public Matrix GetProjectionMatrix() {
             // Orthographic is not read here; this always builds a perspective projection from
             // FieldOfView, the display aspect ratio, Near and Far.
-            Matrix matrix = Matrix.CreatePerspectiveFOV(this.FieldOfView, Display.AspectRatio, this.Near, this.Far);
-            return matrix;
+            return Matrix.CreatePerspectiveFOV(this.FieldOfView, Display.AspectRatio, this.Near, this.Far);
         }
         public Vector Unproject(Coord coordinate, float depth) {
             // The depth factor is scaled by the Far minus Near span, so a depth of 0.5 with Near 1
@@ -1129,8 +1120,7 @@ public float Far = 10000f;
             // look-at is rebuilt here from the current Position and Target, not from any cached
             // view.
             view = Matrix.Invert(view);
-            var inverted = Vector.Transform(center, view);
-            return inverted;
+            return Vector.Transform(center, view);
         }
     }
 }

@@ -53,10 +53,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 
 				foreach (Poly polygon in mesh.Polygons)
 				{
-					Vector[] triangleVertices = new Vector[] { 
-						new Vector(vertices[polygon.V1].X, vertices[polygon.V1].Y, vertices[polygon.V1].Z),
-							new Vector(vertices[polygon.V2].X, vertices[polygon.V2].Y, vertices[polygon.V2].Z),
-							new Vector(vertices[polygon.V3].X, vertices[polygon.V3].Y, vertices[polygon.V3].Z)};
+					Vector[] triangleVertices = new Vector[] { vertices[polygon.V1], vertices[polygon.V2], vertices[polygon.V3] };
 					Vector edgeA = triangleVertices[1] - triangleVertices[0];
 					Vector edgeB = triangleVertices[2] - triangleVertices[0];
 					Vector normal = Vector.Cross(edgeA, edgeB);
@@ -92,7 +89,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 						//Now we need to check whether the collision point is inside the triangle defined
 						//by vertices 0, 1 and 2. This is the actual hit test against the triangle.
 						//https://www.siggraph.org/education/materials/HyperGraph/raytrace/rayplane_intersection.htm
-						float dot01, dot02, dot11, dot12, dot22;
+						float dot01, dot02, dot22;
 
 						dot01 = Vector.Dot(edgeA, edgeA);
 						dot02 = Vector.Dot(edgeA, edgeB);
@@ -137,13 +134,12 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			{
 				return null;
 			}
-			Vector vector = new Vector()
+			return new Vector()
 			{
 				X = this.Source.X + (this.Direction.X * num.Value),
 				Y = this.Source.Y + (this.Direction.Y * num.Value),
 				Z = this.Source.Z + (this.Direction.Z * num.Value)
 			};
-			return new Vector?(vector);
 		}
 
 		public float? IntersectDistance(Plane plane)
