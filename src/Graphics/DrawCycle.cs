@@ -277,9 +277,9 @@ namespace TorvoTro.OFE.Graphics {
 			GL.Clear(ClearBufferMask.DepthBufferBit);
 			Display.LogErrors();
 		}
-		internal static void clearTo(Color ClearColor) {
+		internal static void clearTo(Color color) {
 			Display.LogErrors();
-			GL.ClearColor(ClearColor.glColorFetcher);
+			GL.ClearColor(color.glColorFetcher);
 			GL.Clear(ClearBufferMask.ColorBufferBit);
 			Display.LogErrors();
 		}

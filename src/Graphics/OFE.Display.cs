@@ -272,9 +272,9 @@ namespace TorvoTro.OFE.Graphics {
 			else
 				SetFullScreen(true);
 		}
-		public static void SetFullScreen(bool Enabled) {
+		public static void SetFullScreen(bool enabled) {
 			// Update status...
-			if (Enabled) {
+			if (enabled) {
 				IsFullScreen = true;
 				// IsFullScreen is set first so that SetSize skips the aspect lock and uses the
 				// exact monitor size.

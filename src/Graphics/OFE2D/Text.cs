@@ -325,7 +325,7 @@ namespace TorvoTro.OFE.Graphics.OFE2D {
         /// <seealso cref="IsScrolling"/>
         /// <seealso cref="FinishScroll"/>
         /// <seealso cref="SetSpeed"/>
-        public void SetSpeed(int NewSpeed) { this.ScrollSpeed = NewSpeed; this.checkScroll(); }
+        public void SetSpeed(int newSpeed) { this.ScrollSpeed = newSpeed; this.checkScroll(); }
 
         /// <summary>
         /// Scrolling starts one step in, at ScrollSpeed characters, and is capped at the total

@@ -28,7 +28,7 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			// A model without a source, as one made without a file name, has nothing to hit.
 			if (model == null || model.Source == null || model.Source.BadFile || model.Source.Meshes.Count < 1) //model source is broken
 				return null;
-			Vector returnVal = new Vector();
+			Vector nearestHit = new Vector();
 			bool collisionHappened = false;
 			foreach (Mesh mesh in model.Source.Meshes)
 			{
@@ -111,34 +111,34 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 						// The nearest hit to the source over all meshes is kept.
 						if (collisionHappened == true)
 						{
-							if (Vector.Distance(Source, collisionPoint) < Vector.Distance(Source, returnVal))
-								returnVal = collisionPoint;
+							if (Vector.Distance(Source, collisionPoint) < Vector.Distance(Source, nearestHit))
+								nearestHit = collisionPoint;
 						}
 						else
 						{
 							collisionHappened = true;
-							returnVal = collisionPoint;
+							nearestHit = collisionPoint;
 						}
 					}
 				}
 			}
 			if (collisionHappened == true)
-				return returnVal;
+				return nearestHit;
 			return null;
 		}
 
 		public Vector? Intersects(Plane plane)
 		{
-			float? num = IntersectDistance(plane);
-			if (!num.HasValue)
+			float? distance = IntersectDistance(plane);
+			if (!distance.HasValue)
 			{
 				return null;
 			}
 			return new Vector()
 			{
-				X = this.Source.X + (this.Direction.X * num.Value),
-				Y = this.Source.Y + (this.Direction.Y * num.Value),
-				Z = this.Source.Z + (this.Direction.Z * num.Value)
+				X = this.Source.X + (this.Direction.X * distance.Value),
+				Y = this.Source.Y + (this.Direction.Y * distance.Value),
+				Z = this.Source.Z + (this.Direction.Z * distance.Value)
 			};
 		}
 

@@ -50,11 +50,11 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 	    public Ray MouseRay()
 	    {
 	        // Unprojecting at depths 0 and 1 gives near and far points under the mouse.
-	        Vector Length1 = Camera.Unproject(new Coord(Mouse.Default.X, Mouse.Default.Y), 0);
-	        Vector Length2 = Camera.Unproject(new Coord(Mouse.Default.X, Mouse.Default.Y), 1);
+	        Vector near = Camera.Unproject(new Coord(Mouse.Default.X, Mouse.Default.Y), 0);
+	        Vector far = Camera.Unproject(new Coord(Mouse.Default.X, Mouse.Default.Y), 1);
 	   
 	        // The direction is normalized, so intersect distances are in world units.
-	        return new Ray(Length1, (Vector.Normalize(Length2 - Length1)));
+	        return new Ray(near, (Vector.Normalize(far - near)));
 	    }
 
 		internal void Add(Entity newChild)
