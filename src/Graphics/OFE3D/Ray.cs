@@ -134,24 +134,20 @@ namespace TorvoTro.OFE.Graphics.OFE3D
 			{
 				return null;
 			}
-			return new Vector()
-			{
-				X = this.Source.X + (this.Direction.X * distance.Value),
-				Y = this.Source.Y + (this.Direction.Y * distance.Value),
-				Z = this.Source.Z + (this.Direction.Z * distance.Value)
-			};
+			return this.Source + Vector.Multiply(distance.Value, this.Direction);
 		}
 
 		public float? IntersectDistance(Plane plane)
 		{
 			// A ray parallel to the plane has no single hit.
-			if (Vector.Dot(plane.Normal, this.Direction) == 0f)
+			float alignment = Vector.Dot(plane.Normal, this.Direction);
+			if (alignment == 0f)
 			{
 				return null;
 			}
 			// The result is a multiple of Direction and can be negative, meaning a hit behind the
 			// source. The plane holds the points p with Dot(Normal, p) + Distance = 0.
-			return -(Vector.Dot(plane.Normal, this.Source) + plane.Distance) / Vector.Dot(plane.Normal, this.Direction);
+			return -(Vector.Dot(plane.Normal, this.Source) + plane.Distance) / alignment;
 		}
 	}
 }
